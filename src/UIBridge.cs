@@ -16,6 +16,7 @@ public class UIBridge
     /// 弹出普通登陆页面
     /// </summary>
     /// <param name="callId"></param>
+    [UpstreamCall]
     public static void NormalLogin(string callId)
     {
         CoroutineService.Start(_NormalLoginTask(callId));
