@@ -91,6 +91,10 @@ public static class Program
         case "platform":
             Application.platform = Enum.Parse<RuntimePlatform>(words[1]);
             break;
+        case "show":
+            typeof(GameCore.UIHandler).GetMethod("ShowPage").MakeGenericMethod(typeof(GameRoot).Assembly.GetType(words[1]))
+                .Invoke(Single<GameCore.UIHandler>.Instance, null);
+            break;
         case "call":
             HostCall.Run(rest);
             break;

@@ -2,7 +2,9 @@
 // (not written here). Each GameObject is named after its class; the widgets and objects that
 // the components' fields point at are set before the components wake, as Unity's serializer does.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Reflection;
 using DalneRio;
 using GameCore;
@@ -28,32 +30,45 @@ public static class Scene
         UnityHost.RunFrame();
     }
 
+    private static Dictionary<FieldInfo, object> initialStatics;
+
     /// <summary>
     /// Puts every static field of the game's assembly back to its initial value, as a new process
-    /// (Unity's domain reload) would.
+    /// (Unity's domain reload) would: the values its static initializers gave at the first load,
+    /// with a new object of the same class in place of an object.
     /// </summary>
     private static void ReloadGame()
     {
-        foreach (Type type in typeof(GameRoot).Assembly.GetTypes())
+        if (initialStatics == null)
         {
-            FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            // Types holding readonly statics keep them: the runtime may have compiled their values in.
-            if (type.ContainsGenericParameters || fields.Any(f => f.IsInitOnly))
+            initialStatics = new Dictionary<FieldInfo, object>();
+            foreach (Type type in typeof(GameRoot).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {
-                continue;
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    // Readonly statics stay: the runtime may have compiled their values in.
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                    {
+                        initialStatics[field] = field.GetValue(null);
+                    }
+                }
+                if (type.IsClass && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    initialStatics[typeof(Single<>).MakeGenericType(type).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic)] = null;
+                }
             }
-            foreach (FieldInfo field in fields.Where(f => !f.IsLiteral))
+        }
+        foreach (KeyValuePair<FieldInfo, object> entry in initialStatics)
+        {
+            object value = entry.Value;
+            Type type = value == null ? null : value.GetType();
+            if (type != null && type.IsClass && type != typeof(string) && !type.IsArray && !typeof(Delegate).IsAssignableFrom(type)
+                && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
-                field.SetValue(null, null);
+                value = Activator.CreateInstance(type, true);
             }
-            if (type.TypeInitializer != null)
-            {
-                type.TypeInitializer.Invoke(null, null);
-            }
-            if (type.IsClass && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
-            {
-                typeof(Single<>).MakeGenericType(type).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            }
+            entry.Key.SetValue(null, value);
         }
     }
 

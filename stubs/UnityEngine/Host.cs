@@ -183,6 +183,7 @@ namespace UnityEngine
             Resources.ClearCache();
             CallRecord.Clear();
             Purchasing.UnityPurchasing.ApprovePurchases = false;
+            Purchasing.UnityPurchasing.ReceiptIssued = null;
             lock (Log)
             {
                 Log.Clear();

@@ -186,6 +186,9 @@ namespace UnityEngine.Purchasing
         /// </summary>
         public static bool ApprovePurchases;
 
+        /// <summary>A test's own hook: gets the purchase data (the receipt's Payload json) of each approved purchase.</summary>
+        public static Action<string> ReceiptIssued;
+
         /// <summary>Answers at once: OnInitialized with the added products, or OnInitializeFailed(NoProductsAvailable) when there are none.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
@@ -258,6 +261,10 @@ namespace UnityEngine.Purchasing
                 { "Payload", payload }
             }, plain);
             Debug.Log("[UnityPurchasing] InitiatePurchase " + product.definition.storeSpecificId + ": approved, transaction " + transaction);
+            if (UnityPurchasing.ReceiptIssued != null)
+            {
+                UnityPurchasing.ReceiptIssued(purchaseData);
+            }
             listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }

@@ -88,6 +88,32 @@ public static class Game
         UnityHost.RunFrame();
     }
 
+    /// <summary>
+    /// The player logs in on LoginPage with an account of the game server.
+    /// </summary>
+    public static void AccountLogin(string account)
+    {
+        LoginPage page = Single<GameCore.UIHandler>.Instance.ShowPage<LoginPage>();
+        page.account.value = account;
+        page.password.value = account + "-pass";
+        page.gameObject.SendMessage("OnLoginClick");
+        Until(() => page.serverToken != null);
+    }
+
+    /// <summary>
+    /// A stored DalneRio token of an account the account server knows, as after an earlier login.
+    /// </summary>
+    public static void StoreSdkAccount(string uid, bool verified = false)
+    {
+        Servers.AddAccount(uid, "token-" + uid, verified);
+        PlayerPrefs.SetString("6wAccessToken", "token-" + uid);
+    }
+
+    public static void Unreachable()
+    {
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:1");
+    }
+
     public static bool Logged(string text)
     {
         return UnityHost.Log.Any(line => line.Contains(text));
