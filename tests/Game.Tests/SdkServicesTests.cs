@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DalneRio;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+public class SdkServicesTests
+{
+    private const string InGame = "https://account-api.example/v1/dalnerio-app-key/ingame?uid=700001&access_token=sdk-token-700001";
+
+    /// <summary>
+    /// The names of SWAccessManager's events as they are invoked.
+    /// </summary>
+    private static List<string> Listen()
+    {
+        List<string> seen = new List<string>();
+        foreach (FieldInfo field in typeof(SWAccessManager).GetFields().Where(f => f.FieldType == typeof(UnityEvent)))
+        {
+            ((UnityEvent)field.GetValue(SWAccessManager.Instance)).AddListener(() => seen.Add(field.Name));
+        }
+        return seen;
+    }
+
+    private static void Webview(string result)
+    {
+        if (result == null)
+        {
+            SWAccessManager.Instance.SendMessage("OnWebViewFinished");
+        }
+        else
+        {
+            SWAccessManager.Instance.SendMessage("OnHandleWebview", result);
+        }
+    }
+
+    private static void LogIn(string token)
+    {
+        PlayerPrefs.SetString("6wAccessToken", token);
+        SWAccessManager.Instance.StartEntrance();
+        Game.Until(() => SWAccessManager.userInfo.isLoggedIn());
+    }
+
+    [Fact]
+    public void EntranceLogsInAStoredTokenOpensTheLoginPageWithoutOneAndFailsOnAServerError()
+    {
+        Game.Start("flow=normal");
+        List<string> seen = Listen();
+        int n = Game.Servers.RestEvents.Count;
+        PlayerPrefs.SetString("6wAccessToken", "sdk-token-700001");
+        SWAccessManager.Instance.StartEntrance();
+        LogIn("sdk-token-700001");
+        Assert.True(Game.Logged("StartEntrance Error (loginFlowDone == false)"));
+        Assert.Equal(new[] { "onLoginSuccess" }, seen);
+        Assert.Equal(SWUserInfo.UserType.Registered, SWAccessManager.userInfo.userType);
+        Assert.Equal(InGame, SWAccessManager.userInfo.ingameUrl);
+        Assert.Equal("700001", PlayerPrefs.GetString("6wUserId"));
+        Assert.Contains("access?app_key=dalnerio-app-key&uid=700001&access_token=sdk-token-700001", SdkTests.Rest(n, 1));
+
+        Game.Servers.AddAccount("700002", "sdk-token-700002", false);
+        LogIn("sdk-token-700002");
+        Assert.Equal(SWUserInfo.UserType.Guest, SWAccessManager.userInfo.userType);
+        Assert.Equal("700002", SWAccessManager.userInfo.userId);
+
+        PlayerPrefs.DeleteKey("6wAccessToken");
+        SWAccessManager.Instance.StartEntrance();
+        Game.Until(() => seen.Contains("onWebviewStarted"));
+        Assert.True(Game.Recorded("CustomTabsActivity.startActivityWithUrl(https://account-api.example/v1/dalnerio-app-key/login?lang=en-us, true)"));
+
+        Game.Start("flow=normal");
+        seen = Listen();
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:1");
+        SWAccessManager.Instance.StartEntrance();
+        Game.Until(() => seen.Count > 0);
+        Assert.Equal(new[] { "onLoginError" }, seen);
+    }
+
+    [Fact]
+    public void WebviewResultsLogInFailCloseLogOutAndCancel()
+    {
+        Game.Start("flow=normal");
+        List<string> seen = Listen();
+        int opened = 0;
+        Action open = () =>
+        {
+            SWAccessManager.Instance.StartEntrance();
+            opened++;
+            Game.Until(() => seen.Count(s => s == "onWebviewStarted") == opened);
+        };
+        open();
+        Webview("dalnerio://token#access_token=t1&uid=800100&type=verified");
+        Webview(null);
+        open();
+        Webview("dalnerio://token#access_token=t2&uid=800200&ingameurl=https%3A%2F%2Fx.example%2Fa&type=verified");
+        Assert.Equal(SWUserInfo.UserType.Registered, SWAccessManager.userInfo.userType);
+        Assert.Equal("https://x.example/a", SWAccessManager.userInfo.ingameUrl);
+        Assert.Equal("t2", PlayerPrefs.GetString("6wAccessToken"));
+        Webview("dalnerio://close");
+        Webview("dalnerio://logout");
+        Assert.False(SWAccessManager.userInfo.isLoggedIn());
+        Assert.False(PlayerPrefs.HasKey("6wAccessToken"));
+        Webview(null);
+        open();
+        Webview("dalnerio://close");
+        Webview(null);
+        open();
+        Webview(null);
+        UnityHost.RunFor(0.5f);
+        Assert.DoesNotContain("onLoginCancelled", seen);
+        UnityHost.RunFor(0.2f);
+        Assert.Equal(new[] {
+            "onWebviewStarted", "onLoginError", "onWebviewClosed",
+            "onWebviewStarted", "onLoginSuccess", "onWebviewClosed", "onLogoutSuccess", "onWebviewClosed",
+            "onWebviewStarted", "onLoginError", "onWebviewClosed",
+            "onWebviewStarted", "onLoginCancelled", "onWebviewClosed" }, seen);
+    }
+
+    [Fact]
+    public void AccountButtonOpensTheInGameUrlUntilClearPlayerPrefsLogsOut()
+    {
+        Game.Start("flow=normal");
+        LogIn("sdk-token-700001");
+        SWAccessManager.Instance.DranoNexButtonCommand();
+        Assert.True(Game.Recorded("CustomTabsActivity.startActivityWithUrl(" + InGame + ", true)"));
+        SWAccessManager.Instance.ClearPlayerPrefs();
+        Assert.False(SWAccessManager.userInfo.isLoggedIn());
+        Assert.False(PlayerPrefs.HasKey("6wUserId"));
+        CallRecord.Clear();
+        SWAccessManager.Instance.DranoNexButtonCommand();
+        Assert.True(Game.Logged("DranoNexButtonCommand: swInGameUrl null"));
+        Assert.Empty(CallRecord.Entries);
+    }
+
+    [Fact]
+    public void PushTokenIsRegisteredOncePerTokenAndUserAndHandedToTheVendors()
+    {
+        Game.Start("flow=normal");
+        SWNotificationManager manager = SWNotificationManager.Instance;
+        List<string> tokens = new List<string>();
+        manager.onReceiveNotificationToken.AddListener(tokens.Add);
+        SWAccessManager.userInfo.userId = "700001";
+        manager.RequestNotification();
+        Assert.True(Game.Recorded("NotificationManager.RequestNotification(YOUR_GCM_PROJECT_NUMBER)"));
+        int n = Game.Servers.DeviceTokens.Count;
+        foreach (string token in new[] { "push-1", "push-1", "" })
+        {
+            manager.SendMessage("OnReceiveNotificationToken", token);
+        }
+        Assert.True(Game.Logged("empty token (ignored)"));
+        Game.Until(() => Game.Servers.DeviceTokens.Count > n);
+        UnityHost.RunFor(0.5f);
+        Assert.Equal("appid=com.dalnerio.game gudid=700001 udid=9f3c2a7b1d4e5f60 vid=38400000-8cf0-11bd-b23e-10b96e40000d token=push-1",
+            string.Join(" ", Assert.Single(Game.Servers.DeviceTokens.Skip(n)).Select(p => p.Key + "=" + p.Value)));
+        Assert.Equal(new[] { "push-1", "push-1", "" }, tokens);
+        Assert.True(Game.Recorded("Adjust.setDeviceToken(push-1)"));
+        Assert.True(Game.Recorded("HelpshiftSdk.registerDeviceToken(push-1)"));
+
+        int b = Game.Servers.BadgeResets.Count;
+        manager.ClearNotificationBadge();
+        Game.Until(() => Game.Servers.BadgeResets.Count > b);
+        Assert.Equal("com.dalnerio.game", Game.Servers.BadgeResets[b]["appid"]);
+    }
+
+    [Fact]
+    public void CrossSellAsksForThePromptOnlyAfterThreeHoursAndShowsOnlyStatusOne()
+    {
+        Game.Start("flow=normal");
+        SWXSellManager xsell = SWXSellManager.Instance;
+        xsell.TrackSession();
+        long now = SWSDKCore.GetCurrentTimeStamp();
+        Assert.InRange(long.Parse(PlayerPrefs.GetString("6wXSellTimestamp")), now - 1, now);
+        PlayerPrefs.SetString("6wXSellTimestamp", (now - 10000).ToString());
+        xsell.TrackSession();
+        PlayerPrefs.SetString("6wXSellTimestamp", (now - 10801).ToString());
+        xsell.TrackSession();
+        Game.Until(() => Game.Recorded("XSellManager."));
+        Assert.Equal(new[] { "XSellManager.showXSellDialogPopup(Dalnerio Saga, A new adventure awaits \u2014 play Dalnerio Saga now!, https://store.example/apps/details?id=com.dalnerio.saga, dalneriosaga://open?from=xsell)" },
+            CallRecord.Entries.Where(e => e.StartsWith("XSellManager.")));
+
+        SWSDKData.Instance.swAndroidAppId = "com.dalnerio.none";
+        CallRecord.Clear();
+        xsell.XSellRequest();
+        Game.Until(() => Game.Logged("SendXSellRequest Response: {\"status\":0}"));
+        UnityHost.RunFrame();
+        Assert.False(Game.Recorded("XSellManager."));
+    }
+
+    [Fact]
+    public void VerifyPurchaseIsTrueOnlyForAReceiptMarkedPaid()
+    {
+        Game.Start("flow=normal");
+        bool? valid = null;
+        Game.Run(SWSDK.VerifyPurchase("sku1", "receipt-unpaid", "sig", v => valid = v));
+        Assert.False(valid);
+        string receipt = "receipt-" + Guid.NewGuid();
+        Game.Servers.MarkReceiptPaid(receipt);
+        SWSDK.VerifyResult result = new SWSDK.VerifyResult();
+        Game.Run(SWSDK.VerifyPurchase("sku1", receipt, "sig", result));
+        Assert.True(result.val);
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:1");
+        Game.Run(SWSDK.VerifyPurchase("sku1", receipt, "sig", v => valid = v));
+        Assert.False(valid);
+    }
+
+    [Fact]
+    public void HelpCentreSendsTheMetadataBeforeOpening()
+    {
+        Game.Start("flow=normal");
+        PlayerPrefs.SetString("6wUserId", "700001");
+        CallRecord.Clear();
+        SWHelpshiftWrapper.ShowFAQs(new SWHelpshiftWrapper.UserMeta { serverId = "s1", userName = "Alice" });
+        SWHelpshiftWrapper.ShowConversation(null);
+        SWHelpshiftWrapper.SetSDKLanguage("ja");
+        SWHelpshiftWrapper.RegisterDeviceToken("push-2");
+        Assert.Equal(new[] {
+            "HelpshiftSdk.updateMetaData({6w_account_id=700001, server_id=s1, user_id=null, user_name=Alice, user_level=null, user_vip_level=null, user_creation_date=null, user_guild_name=null})",
+            "HelpshiftSdk.showFAQs()", "HelpshiftSdk.updateMetaData({6w_account_id=700001})", "HelpshiftSdk.showConversation()",
+            "HelpshiftSdk.setSDKLanguage(ja)", "HelpshiftSdk.registerDeviceToken(push-2)" },
+            CallRecord.Entries.Where(e => !e.EndsWith("getInstance()")));
+    }
+}
