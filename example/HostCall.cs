@@ -1,5 +1,5 @@
 // The host's stand-in for the game's missing pages: a call of a public static method by type and
-// name with plain arguments. An IEnumerator result runs as a coroutine, an Action parameter prints
+// name with plain arguments (or of a public method of the scene object named after the type). An IEnumerator result runs as a coroutine, an Action parameter prints
 // what it is given, any other result is printed.
 using System;
 using System.Collections;
@@ -35,9 +35,9 @@ public static class HostCall
             rest = split.Length > 1 ? split[1].Trim() : string.Empty;
         }
         Type type = typeof(GameRoot).Assembly.GetType(typeName) ?? throw new Exception("no type " + typeName);
-        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Static)
+        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly)
             .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !IsAction(p.ParameterType) && !p.IsOptional) <= words.Count)
-            ?? throw new Exception("no public static method " + text);
+            ?? throw new Exception("no public method " + text);
         List<object> args = new List<object>();
         int next = 0;
         foreach (ParameterInfo parameter in method.GetParameters())
@@ -55,7 +55,8 @@ public static class HostCall
                 args.Add(parameter.DefaultValue);
             }
         }
-        object result = method.Invoke(null, args.ToArray());
+        object target = method.IsStatic ? null : GameObject.Find(typeName).GetComponent(type);
+        object result = method.Invoke(target, args.ToArray());
         if (result is IEnumerator routine)
         {
             CoroutineService.Start(Announce(routine, head[0]));

@@ -2,6 +2,7 @@
 // standard input, one a line, until it ends (see README, "Running the example").
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -27,6 +28,7 @@ public static class Program
                 continue;
             }
             Console.WriteLine("> " + line);
+            Dictionary<string, string> before = Snapshot();
             try
             {
                 if (!Handle(line))
@@ -39,6 +41,14 @@ public static class Program
                 Console.WriteLine("! " + (e.InnerException ?? e).Message);
             }
             Settle();
+            foreach (KeyValuePair<string, string> entry in Snapshot())
+            {
+                string old;
+                if (!before.TryGetValue(entry.Key, out old) || old != entry.Value)
+                {
+                    Console.WriteLine("~ " + entry.Key + ": " + (old ?? "new") + " -> " + entry.Value);
+                }
+            }
         }
         UnityHost.Quit();
         Console.WriteLine("> quit");
@@ -52,6 +62,27 @@ public static class Program
         UnityHost.RunFor(0.5f);
         UnityHost.RunUntil(() => UnityHost.RequestsInFlight == 0, 30f);
         UnityHost.RunFor(0.1f);
+    }
+
+    /// <summary>
+    /// What a player sees: the objects shown, the labels' texts, the render queues.
+    /// </summary>
+    private static Dictionary<string, string> Snapshot()
+    {
+        Dictionary<string, string> state = new Dictionary<string, string>();
+        foreach (GameObject go in Resources.FindObjectsOfTypeAll<GameObject>())
+        {
+            state[go.name] = go.activeSelf ? "shown" : "hidden";
+        }
+        foreach (UILabel label in Resources.FindObjectsOfTypeAll<UILabel>())
+        {
+            state[label.name + ".text"] = label.text + (label.enabled ? string.Empty : " (disabled)");
+        }
+        foreach (Renderer renderer in Resources.FindObjectsOfTypeAll<Renderer>())
+        {
+            state[renderer.name + ".renderQueue"] = renderer.sharedMaterial.renderQueue.ToString();
+        }
+        return state;
     }
 
     private static bool Handle(string line)

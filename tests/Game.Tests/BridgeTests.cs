@@ -114,7 +114,7 @@ public class BridgeTests
         Game.Start("flow=evnorio-editor");
         Gate.RegisterBridgeClass(typeof(BridgeProbe));
         NativeBridge.SendNotify("BridgeProbe", "Nope");
-        Assert.Null(NativeBridge.SyncCall("SDKAdapter", "GetSDKAccount"));
+        Assert.Null(NativeBridge.SyncCall("BridgeProbe", "Nope"));
         Assert.False(Game.Logged("Nope"));
         Game.Start("flow=dranonex-editor-native");
         Gate.RegisterBridgeClass(typeof(BridgeProbe));
@@ -123,5 +123,17 @@ public class BridgeTests
         Assert.Equal("hi!", call.result);
         NativeBridge.SendNotify("BridgeProbe", "Nope");
         Assert.True(Game.Logged("[Gate] BridgeProbe has no Nope"));
+    }
+
+    [Fact]
+    public void OnAndroidCallsNoDotNetClassTakesGoToTheNativeGateAndGetItsReplies()
+    {
+        Game.Start(RuntimePlatform.Android, "flow=dranonex-android-native");
+        DownstreamCall call = new DownstreamCall("Native", "Ask", "q");
+        Assert.True(Game.Recorded("NativeGate.call(Native, Ask, q, 1)"));
+        NativeBridge.DownstreamCallReturn("1", "a");
+        Assert.Equal("a", call.result);
+        NativeBridge.CallUpstream("DialogBridge", "Localize", "u", "pay_fail_msg");
+        Assert.True(Game.Recorded("NativeGate.upstreamCallReturn(u, The payment failed.)"));
     }
 }

@@ -77,15 +77,8 @@ public class NetworkTests
         Game.Run(OrderManager.Fetch(unseen));
         Assert.Equal(OrderStatus.Paid, unseen.status);
         Assert.False(OrderManager.IsOrderFetched("unseen"));
-        Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:1");
-        try
-        {
-            Game.Run(OrderManager.Fetch(unseen));
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:" + Game.Servers.Port);
-        }
+        Game.Unreachable();
+        Game.Run(OrderManager.Fetch(unseen));
         Assert.Equal(OrderStatus.FetchHttpError, unseen.status);
     }
 

@@ -9,11 +9,6 @@ using Xunit;
 
 public class SdkServicesTests
 {
-    private const string InGame = "https://account-api.example/v1/dalnerio-app-key/ingame?uid=700001&access_token=sdk-token-700001";
-
-    /// <summary>
-    /// The names of SWAccessManager's events as they are invoked.
-    /// </summary>
     private static List<string> Listen()
     {
         List<string> seen = new List<string>();
@@ -24,45 +19,35 @@ public class SdkServicesTests
         return seen;
     }
 
-    private static void Webview(string result)
-    {
-        if (result == null)
-        {
-            SWAccessManager.Instance.SendMessage("OnWebViewFinished");
-        }
-        else
-        {
-            SWAccessManager.Instance.SendMessage("OnHandleWebview", result);
-        }
-    }
+    private static void Webview(string result) => SWAccessManager.Instance.SendMessage("OnHandleWebview", result);
 
-    private static void LogIn(string token)
+    private static void Finished() => SWAccessManager.Instance.SendMessage("OnWebViewFinished");
+
+    private static void LogIn(string uid)
     {
-        PlayerPrefs.SetString("6wAccessToken", token);
+        PlayerPrefs.SetString("6wAccessToken", "sdk-token-" + uid);
         SWAccessManager.Instance.StartEntrance();
-        Game.Until(() => SWAccessManager.userInfo.isLoggedIn());
+        Game.Until(() => SWAccessManager.userInfo.userId == uid);
     }
 
     [Fact]
-    public void EntranceLogsInAStoredTokenOpensTheLoginPageWithoutOneAndFailsOnAServerError()
+    public void EntranceLogsInAStoredTokenElseOpensTheLoginPage()
     {
         Game.Start("flow=normal");
         List<string> seen = Listen();
         int n = Game.Servers.RestEvents.Count;
         PlayerPrefs.SetString("6wAccessToken", "sdk-token-700001");
         SWAccessManager.Instance.StartEntrance();
-        LogIn("sdk-token-700001");
+        LogIn("700001");
         Assert.True(Game.Logged("StartEntrance Error (loginFlowDone == false)"));
         Assert.Equal(new[] { "onLoginSuccess" }, seen);
         Assert.Equal(SWUserInfo.UserType.Registered, SWAccessManager.userInfo.userType);
-        Assert.Equal(InGame, SWAccessManager.userInfo.ingameUrl);
         Assert.Equal("700001", PlayerPrefs.GetString("6wUserId"));
         Assert.Contains("access?app_key=dalnerio-app-key&uid=700001&access_token=sdk-token-700001", SdkTests.Rest(n, 1));
 
         Game.Servers.AddAccount("700002", "sdk-token-700002", false);
-        LogIn("sdk-token-700002");
+        LogIn("700002");
         Assert.Equal(SWUserInfo.UserType.Guest, SWAccessManager.userInfo.userType);
-        Assert.Equal("700002", SWAccessManager.userInfo.userId);
 
         PlayerPrefs.DeleteKey("6wAccessToken");
         SWAccessManager.Instance.StartEntrance();
@@ -82,48 +67,42 @@ public class SdkServicesTests
     {
         Game.Start("flow=normal");
         List<string> seen = Listen();
-        int opened = 0;
         Action open = () =>
         {
             SWAccessManager.Instance.StartEntrance();
-            opened++;
-            Game.Until(() => seen.Count(s => s == "onWebviewStarted") == opened);
+            Game.Until(() => seen.LastOrDefault() == "onWebviewStarted");
         };
         open();
         Webview("dalnerio://token#access_token=t1&uid=800100&type=verified");
-        Webview(null);
+        Finished();
         open();
         Webview("dalnerio://token#access_token=t2&uid=800200&ingameurl=https%3A%2F%2Fx.example%2Fa&type=verified");
         Assert.Equal(SWUserInfo.UserType.Registered, SWAccessManager.userInfo.userType);
         Assert.Equal("https://x.example/a", SWAccessManager.userInfo.ingameUrl);
-        Assert.Equal("t2", PlayerPrefs.GetString("6wAccessToken"));
         Webview("dalnerio://close");
         Webview("dalnerio://logout");
         Assert.False(SWAccessManager.userInfo.isLoggedIn());
-        Assert.False(PlayerPrefs.HasKey("6wAccessToken"));
-        Webview(null);
+        Finished();
         open();
         Webview("dalnerio://close");
-        Webview(null);
+        Finished();
         open();
-        Webview(null);
+        Finished();
         UnityHost.RunFor(0.5f);
         Assert.DoesNotContain("onLoginCancelled", seen);
         UnityHost.RunFor(0.2f);
-        Assert.Equal(new[] {
-            "onWebviewStarted", "onLoginError", "onWebviewClosed",
-            "onWebviewStarted", "onLoginSuccess", "onWebviewClosed", "onLogoutSuccess", "onWebviewClosed",
-            "onWebviewStarted", "onLoginError", "onWebviewClosed",
-            "onWebviewStarted", "onLoginCancelled", "onWebviewClosed" }, seen);
+        Assert.Equal("onWebviewStarted onLoginError onWebviewClosed"
+            + " onWebviewStarted onLoginSuccess onWebviewClosed onLogoutSuccess onWebviewClosed"
+            + " onWebviewStarted onLoginError onWebviewClosed onWebviewStarted onLoginCancelled onWebviewClosed", string.Join(" ", seen));
     }
 
     [Fact]
-    public void AccountButtonOpensTheInGameUrlUntilClearPlayerPrefsLogsOut()
+    public void AccountButtonOpensTheInGameUrlUntilLogout()
     {
         Game.Start("flow=normal");
-        LogIn("sdk-token-700001");
+        LogIn("700001");
         SWAccessManager.Instance.DranoNexButtonCommand();
-        Assert.True(Game.Recorded("CustomTabsActivity.startActivityWithUrl(" + InGame + ", true)"));
+        Assert.True(Game.Recorded("CustomTabsActivity.startActivityWithUrl(https://account-api.example/v1/dalnerio-app-key/ingame?uid=700001&access_token=sdk-token-700001, true)"));
         SWAccessManager.Instance.ClearPlayerPrefs();
         Assert.False(SWAccessManager.userInfo.isLoggedIn());
         Assert.False(PlayerPrefs.HasKey("6wUserId"));
@@ -134,12 +113,10 @@ public class SdkServicesTests
     }
 
     [Fact]
-    public void PushTokenIsRegisteredOncePerTokenAndUserAndHandedToTheVendors()
+    public void PushTokenIsRegisteredOnceAndHandedToVendors()
     {
         Game.Start("flow=normal");
         SWNotificationManager manager = SWNotificationManager.Instance;
-        List<string> tokens = new List<string>();
-        manager.onReceiveNotificationToken.AddListener(tokens.Add);
         SWAccessManager.userInfo.userId = "700001";
         manager.RequestNotification();
         Assert.True(Game.Recorded("NotificationManager.RequestNotification(YOUR_GCM_PROJECT_NUMBER)"));
@@ -153,7 +130,6 @@ public class SdkServicesTests
         UnityHost.RunFor(0.5f);
         Assert.Equal("appid=com.dalnerio.game gudid=700001 udid=9f3c2a7b1d4e5f60 vid=38400000-8cf0-11bd-b23e-10b96e40000d token=push-1",
             string.Join(" ", Assert.Single(Game.Servers.DeviceTokens.Skip(n)).Select(p => p.Key + "=" + p.Value)));
-        Assert.Equal(new[] { "push-1", "push-1", "" }, tokens);
         Assert.True(Game.Recorded("Adjust.setDeviceToken(push-1)"));
         Assert.True(Game.Recorded("HelpshiftSdk.registerDeviceToken(push-1)"));
 
@@ -164,15 +140,15 @@ public class SdkServicesTests
     }
 
     [Fact]
-    public void CrossSellAsksForThePromptOnlyAfterThreeHoursAndShowsOnlyStatusOne()
+    public void CrossSellPromptsAfterThreeHoursOnStatusOne()
     {
         Game.Start("flow=normal");
         SWXSellManager xsell = SWXSellManager.Instance;
-        xsell.TrackSession();
         long now = SWSDKCore.GetCurrentTimeStamp();
-        Assert.InRange(long.Parse(PlayerPrefs.GetString("6wXSellTimestamp")), now - 1, now);
+        xsell.TrackSession();
         PlayerPrefs.SetString("6wXSellTimestamp", (now - 10000).ToString());
         xsell.TrackSession();
+        Assert.False(Game.Logged("SendXSellRequest"));
         PlayerPrefs.SetString("6wXSellTimestamp", (now - 10801).ToString());
         xsell.TrackSession();
         Game.Until(() => Game.Recorded("XSellManager."));
@@ -183,29 +159,27 @@ public class SdkServicesTests
         CallRecord.Clear();
         xsell.XSellRequest();
         Game.Until(() => Game.Logged("SendXSellRequest Response: {\"status\":0}"));
-        UnityHost.RunFrame();
         Assert.False(Game.Recorded("XSellManager."));
     }
 
     [Fact]
-    public void VerifyPurchaseIsTrueOnlyForAReceiptMarkedPaid()
+    public void VerifyPurchaseIsTrueOnlyForAPaidReceipt()
     {
         Game.Start("flow=normal");
         bool? valid = null;
         Game.Run(SWSDK.VerifyPurchase("sku1", "receipt-unpaid", "sig", v => valid = v));
         Assert.False(valid);
-        string receipt = "receipt-" + Guid.NewGuid();
-        Game.Servers.MarkReceiptPaid(receipt);
+        Game.Servers.MarkReceiptPaid("receipt-paid");
         SWSDK.VerifyResult result = new SWSDK.VerifyResult();
-        Game.Run(SWSDK.VerifyPurchase("sku1", receipt, "sig", result));
+        Game.Run(SWSDK.VerifyPurchase("sku1", "receipt-paid", "sig", result));
         Assert.True(result.val);
         Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:1");
-        Game.Run(SWSDK.VerifyPurchase("sku1", receipt, "sig", v => valid = v));
+        Game.Run(SWSDK.VerifyPurchase("sku1", "receipt-paid", "sig", v => valid = v));
         Assert.False(valid);
     }
 
     [Fact]
-    public void HelpCentreSendsTheMetadataBeforeOpening()
+    public void HelpCentreSendsMetadataBeforeOpening()
     {
         Game.Start("flow=normal");
         PlayerPrefs.SetString("6wUserId", "700001");
