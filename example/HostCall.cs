@@ -120,9 +120,13 @@ public static class HostCall
 
     private static object Convert(string word, Type type)
     {
+        if (word == "null" && !type.IsValueType)
+        {
+            return null;
+        }
         if (type == typeof(string))
         {
-            return word == "null" ? null : word;
+            return word;
         }
         if (type.IsEnum)
         {

@@ -117,7 +117,13 @@ namespace DalneRio
 		
 		public static void RegisterDeviceToken(string token)
 		{
-
+			if(appsFlyerType != null)
+			{
+				//AppsFlyer.updateServerUninstallToken
+				object[] tokenParameter = new object[] { token };
+				MethodInfo updateServerUninstallTokenMethod = appsFlyerType.GetMethod("updateServerUninstallToken");
+				updateServerUninstallTokenMethod.Invoke(null, tokenParameter);
+			}
 		}
 	}
 }

@@ -1,35 +1,21 @@
-// Stand-in for the Unity engine (not rebuilt): the player loop as the host drives it (UnityHost),
-// messages found by name, game time, key and OnGUI button input, the console (Debug) and a call
-// recorder for the other stand-ins (CallRecord).
+// Stand-in for the Unity engine (not rebuilt): the player loop the host drives (UnityHost), messages
+// found by name, game time, input, the console (Debug) and the other stand-ins' call record.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// The host's entry: runs frames, feeds input and application events, and clears the scene.
-    /// Call it from one thread only; game code runs only inside these calls.
-    /// </summary>
+    /// <summary>The host's entry; call it from one thread only: game code runs only inside these calls.</summary>
     public static class UnityHost
     {
-        /// <summary>Game seconds per frame (Time.deltaTime).</summary>
         public const float FrameStep = 0.05f;
 
-        /// <summary>HTTP requests (WWW) not answered yet.</summary>
-        public static int RequestsInFlight
-        {
-            get { return WWW.InFlight; }
-        }
-
-        /// <summary>
-        /// Real milliseconds a frame waits at its end while a WWW request is in flight; a finished
-        /// request ends the wait early. Local replies so arrive within a few frames.
-        /// </summary>
-        public const int RequestWaitMs = 10;
+        // Real milliseconds a frame waits at its end while a WWW is in flight, so local replies come within a few frames.
+        private const int RequestWaitMs = 10;
 
         internal static int frame;
         internal static double gameTime;
@@ -42,56 +28,35 @@ namespace UnityEngine
         private static readonly List<string> frameClicks = new List<string>();
         private static bool inOnGUI;
 
+        public static int RequestsInFlight
+        {
+            get { return WWW.InFlight; }
+        }
+
         /// <summary>Every Debug line as printed: "[Log] ...", "[Warning] ..." or "[Error] ...".</summary>
         public static List<string> Log { get; } = new List<string>();
 
-        /// <summary>
-        /// One frame: time advances by FrameStep; pending Starts, Update, coroutines, OnGUI,
-        /// end-of-frame coroutines, then the objects destroyed with Destroy go; then, while a WWW
-        /// is in flight, a wait of at most RequestWaitMs real milliseconds.
-        /// </summary>
         public static void RunFrame()
         {
             frame++;
             gameTime = frame * (double)FrameStep;
-            frameKeys.Clear();
             frameKeys.UnionWith(pendingKeys);
             pendingKeys.Clear();
-            frameClicks.Clear();
             frameClicks.AddRange(pendingClicks);
             pendingClicks.Clear();
-
             foreach (Component component in LiveComponents())
             {
-                if (!component.destroyed && !component.started && component.awoken && Runs(component))
+                if (!component.started && component.awoken && Runs(component))
                 {
                     component.started = true;
                     Messages.Send(component, "Start");
                 }
             }
-            foreach (Component component in LiveComponents())
-            {
-                if (!component.destroyed && component.started && Runs(component))
-                {
-                    Messages.Send(component, "Update");
-                }
-            }
+            SendToStarted("Update");
             Scheduler.RunPhase(false);
             inOnGUI = true;
-            try
-            {
-                foreach (Component component in LiveComponents())
-                {
-                    if (!component.destroyed && component.started && Runs(component))
-                    {
-                        Messages.Send(component, "OnGUI");
-                    }
-                }
-            }
-            finally
-            {
-                inOnGUI = false;
-            }
+            SendToStarted("OnGUI");
+            inOnGUI = false;
             foreach (string label in frameClicks)
             {
                 Debug.LogWarning("No GUI.Button '" + label + "' was drawn in the frame after the click");
@@ -112,27 +77,20 @@ namespace UnityEngine
         public static bool RunUntil(Func<bool> condition, float gameSeconds)
         {
             double end = gameTime + gameSeconds;
-            while (true)
+            while (!condition())
             {
-                if (condition())
-                {
-                    return true;
-                }
                 if (gameTime + 1e-6 >= end)
                 {
                     return false;
                 }
                 RunFrame();
             }
+            return true;
         }
 
         public static void RunFor(float gameSeconds)
         {
-            double end = gameTime + gameSeconds;
-            while (gameTime + 1e-6 < end)
-            {
-                RunFrame();
-            }
+            RunUntil(() => false, gameSeconds);
         }
 
         /// <summary>Input.GetKeyDown(key) is true during the next frame only.</summary>
@@ -147,22 +105,19 @@ namespace UnityEngine
             pendingClicks.Add(label);
         }
 
-        /// <summary>OnApplicationPause(paused) to every component of the active objects.</summary>
         public static void Pause(bool paused)
         {
-            Broadcast("OnApplicationPause", new object[] { paused });
+            Broadcast("OnApplicationPause", paused);
         }
 
-        /// <summary>OnApplicationQuit to every component of the active objects.</summary>
         public static void Quit()
         {
-            Broadcast("OnApplicationQuit", new object[0]);
+            Broadcast("OnApplicationQuit");
         }
 
         /// <summary>
-        /// Destroys every object at once (OnDisable/OnDestroy run), then clears coroutines, time,
-        /// pending input, PlayerPrefs, the Resources cache, CallRecord, Log and
-        /// UnityPurchasing.ApprovePurchases. Application.platform is left as it is.
+        /// Destroys every object at once, then clears coroutines, time, input, PlayerPrefs, the Resources
+        /// cache, CallRecord, Log and the billing switches. Application.platform stays.
         /// </summary>
         public static void Reset()
         {
@@ -172,13 +127,11 @@ namespace UnityEngine
             }
             objects.Clear();
             pendingDestroy.Clear();
-            Scheduler.Clear();
+            Scheduler.StopOwner(null);
             frame = 0;
             gameTime = 0;
             pendingKeys.Clear();
-            frameKeys.Clear();
             pendingClicks.Clear();
-            frameClicks.Clear();
             PlayerPrefs.DeleteAll();
             Resources.ClearCache();
             CallRecord.Clear();
@@ -205,26 +158,19 @@ namespace UnityEngine
             objects.Add(go);
         }
 
-        internal static GameObject[] AllObjects()
+        internal static IEnumerable<GameObject> AllObjects()
         {
-            return objects.FindAll(go => !go.destroyed).ToArray();
+            return objects.ToArray();
         }
 
         internal static GameObject FindObject(string name)
         {
-            foreach (GameObject go in objects)
-            {
-                if (!go.destroyed && go.activeSelf && go.name == name)
-                {
-                    return go;
-                }
-            }
-            return null;
+            return objects.Find(go => go.activeSelf && go.name == name);
         }
 
         internal static void QueueDestroy(Object obj)
         {
-            if (Object.Alive(obj) && !pendingDestroy.Contains(obj))
+            if (obj && !pendingDestroy.Contains(obj))
             {
                 pendingDestroy.Add(obj);
             }
@@ -232,7 +178,7 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object obj)
         {
-            if (!Object.Alive(obj) || obj.dying)
+            if (!obj || obj.dying)
             {
                 return;
             }
@@ -241,40 +187,24 @@ namespace UnityEngine
             {
                 foreach (Component component in go.components.ToArray())
                 {
-                    DestroyComponent(component);
+                    DestroyNow(component);
                 }
                 objects.Remove(go);
             }
             else if (obj is Component component)
             {
-                DestroyComponent(component);
-            }
-            else
-            {
-                Messages.Send(obj, "OnDisable");
-                Messages.Send(obj, "OnDestroy");
+                Deactivate(component);
+                if (component is MonoBehaviour behaviour)
+                {
+                    Scheduler.StopOwner(behaviour);
+                }
+                if (component.awoken)
+                {
+                    Messages.Send(component, "OnDestroy");
+                }
+                component.gameObject.components.Remove(component);
             }
             obj.destroyed = true;
-        }
-
-        private static void DestroyComponent(Component component)
-        {
-            if (component.destroyed)
-            {
-                return;
-            }
-            component.dying = true;
-            Deactivate(component);
-            if (component is MonoBehaviour behaviour)
-            {
-                Scheduler.StopOwner(behaviour);
-            }
-            if (component.awoken)
-            {
-                Messages.Send(component, "OnDestroy");
-            }
-            component.destroyed = true;
-            component.gameObject.components.Remove(component);
         }
 
         /// <summary>The component's object became active or it was enabled: Awake the first time, then OnEnable.</summary>
@@ -285,8 +215,7 @@ namespace UnityEngine
                 component.awoken = true;
                 Messages.Send(component, "Awake");
             }
-            if (component is Behaviour behaviour && !behaviour.destroyed && behaviour.enabled && !behaviour.enableSent
-                && behaviour.gameObject.activeSelf && !behaviour.gameObject.destroyed)
+            if (component is Behaviour behaviour && Runs(behaviour) && !behaviour.enableSent)
             {
                 behaviour.enableSent = true;
                 Messages.Send(behaviour, "OnEnable");
@@ -304,24 +233,27 @@ namespace UnityEngine
 
         private static bool Runs(Component component)
         {
-            return !(component.gameObject is null) && component.gameObject.activeSelf && !component.gameObject.destroyed
+            return !component.destroyed && component.gameObject.activeSelf && !component.gameObject.destroyed
                 && (!(component is Behaviour behaviour) || behaviour.enabled);
         }
 
         private static List<Component> LiveComponents()
         {
-            List<Component> list = new List<Component>();
-            foreach (GameObject go in objects.ToArray())
-            {
-                if (!go.destroyed && go.activeSelf)
-                {
-                    list.AddRange(go.components);
-                }
-            }
-            return list;
+            return objects.Where(go => go.activeSelf).SelectMany(go => go.components).ToList();
         }
 
-        private static void Broadcast(string message, object[] args)
+        private static void SendToStarted(string message)
+        {
+            foreach (Component component in LiveComponents())
+            {
+                if (component.started && Runs(component))
+                {
+                    Messages.Send(component, message);
+                }
+            }
+        }
+
+        private static void Broadcast(string message, params object[] args)
         {
             foreach (Component component in LiveComponents())
             {
@@ -348,47 +280,27 @@ namespace UnityEngine
                     candidates = new List<MethodInfo>();
                     for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                     {
-                        foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        {
-                            if (method.Name == name && !method.IsGenericMethodDefinition)
-                            {
-                                candidates.Add(method);
-                            }
-                        }
+                        candidates.AddRange(t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                            .Where(m => m.Name == name && !m.IsGenericMethodDefinition));
                     }
                     cache[(type, name)] = candidates;
                 }
             }
-            foreach (MethodInfo method in candidates)
+            return candidates.Find(method =>
             {
                 ParameterInfo[] parameters = method.GetParameters();
-                if (parameters.Length != args.Length)
-                {
-                    continue;
-                }
-                bool fits = true;
-                for (int i = 0; i < args.Length && fits; i++)
-                {
-                    Type p = parameters[i].ParameterType;
-                    fits = args[i] == null ? !p.IsValueType || Nullable.GetUnderlyingType(p) != null : p.IsInstanceOfType(args[i]);
-                }
-                if (fits)
-                {
-                    return method;
-                }
-            }
-            return null;
+                return parameters.Length == args.Length && parameters.Select(p => p.ParameterType).Zip(args)
+                    .All(pair => pair.Second == null ? !pair.First.IsValueType || Nullable.GetUnderlyingType(pair.First) != null : pair.First.IsInstanceOfType(pair.Second));
+            });
         }
 
-        internal static bool Send(Object target, string name, params object[] args)
+        internal static void Send(Object target, string name, params object[] args)
         {
             MethodInfo method = Find(target.GetType(), name, args);
-            if (method == null)
+            if (method != null)
             {
-                return false;
+                Invoke(target, method, args);
             }
-            Invoke(target, method, args);
-            return true;
         }
 
         /// <summary>An exception is logged, never thrown on; an IEnumerator result runs as a coroutine.</summary>
@@ -411,21 +323,9 @@ namespace UnityEngine
 
     public static class Time
     {
-        /// <summary>A fixed step each frame (UnityHost.FrameStep).</summary>
         public static float deltaTime
         {
             get { return UnityHost.FrameStep; }
-        }
-
-        /// <summary>Game seconds since the start (or the last UnityHost.Reset).</summary>
-        public static float time
-        {
-            get { return (float)UnityHost.gameTime; }
-        }
-
-        public static int frameCount
-        {
-            get { return UnityHost.frame; }
         }
     }
 
@@ -446,25 +346,16 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Nothing is drawn, so a Rect is only taken.</summary>
     public struct Rect
     {
-        public float x;
-        public float y;
-        public float width;
-        public float height;
-
         public Rect(float x, float y, float width, float height)
         {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
         }
     }
 
     public static class GUI
     {
-        /// <summary>True in the OnGUI after UnityHost.ClickButton(text), once.</summary>
         public static bool Button(Rect position, string text)
         {
             return UnityHost.TakeClick(text);
@@ -473,12 +364,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message)
-        {
-            Write("Log", message);
-        }
-
-        public static void Log(object message, Object context)
+        public static void Log(object message, Object context = null)
         {
             Write("Log", message);
         }
@@ -488,35 +374,19 @@ namespace UnityEngine
             Write("Warning", message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write("Warning", message);
-        }
-
-        public static void LogError(object message)
+        public static void LogError(object message, Object context = null)
         {
             Write("Error", message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            Write("Error", message);
-        }
-
-        /// <summary>Logged as an error: type, message and stack.</summary>
         public static void LogException(Exception exception)
-        {
-            Write("Error", exception);
-        }
-
-        public static void LogException(Exception exception, Object context)
         {
             Write("Error", exception);
         }
 
         private static void Write(string level, object message)
         {
-            string line = "[" + level + "] " + (message == null ? "Null" : message.ToString());
+            string line = "[" + level + "] " + (message ?? "Null");
             lock (UnityHost.Log)
             {
                 UnityHost.Log.Add(line);
@@ -534,22 +404,7 @@ namespace UnityEngine
         /// <summary>Stores and logs "who.method(args)": null as null, dictionaries as {k=v, ...}, lists as [a, b].</summary>
         public static void Add(string who, string method, params object[] args)
         {
-            if (args == null)
-            {
-                args = new object[] { null };
-            }
-            StringBuilder entry = new StringBuilder();
-            entry.Append(who).Append('.').Append(method).Append('(');
-            for (int i = 0; i < args.Length; i++)
-            {
-                if (i > 0)
-                {
-                    entry.Append(", ");
-                }
-                Format(entry, args[i]);
-            }
-            entry.Append(')');
-            string line = entry.ToString();
+            string line = who + "." + method + "(" + string.Join(", ", (args ?? new object[] { null }).Select(Format)) + ")";
             lock (Entries)
             {
                 Entries.Add(line);
@@ -565,57 +420,31 @@ namespace UnityEngine
             }
         }
 
-        private static void Format(StringBuilder text, object value)
+        private static string Format(object value)
         {
-            if (value == null)
+            switch (value)
             {
-                text.Append("null");
-            }
-            else if (value is string s)
-            {
-                text.Append(s);
-            }
-            else if (value is bool b)
-            {
-                text.Append(b ? "true" : "false");
-            }
-            else if (value is IDictionary dictionary)
-            {
-                text.Append('{');
-                bool first = true;
-                foreach (DictionaryEntry pair in dictionary)
-                {
-                    text.Append(first ? "" : ", ");
-                    first = false;
-                    Format(text, pair.Key);
-                    text.Append('=');
-                    Format(text, pair.Value);
-                }
-                text.Append('}');
-            }
-            else if (value is IEnumerable list)
-            {
-                text.Append('[');
-                bool first = true;
-                foreach (object item in list)
-                {
-                    text.Append(first ? "" : ", ");
-                    first = false;
-                    Format(text, item);
-                }
-                text.Append(']');
-            }
-            else if (value is Delegate del)
-            {
-                text.Append(del.GetType().Name);
-            }
-            else if (value is IFormattable formattable)
-            {
-                text.Append(formattable.ToString(null, CultureInfo.InvariantCulture));
-            }
-            else
-            {
-                text.Append(value);
+                case null:
+                    return "null";
+                case string s:
+                    return s;
+                case bool b:
+                    return b ? "true" : "false";
+                case IDictionary dictionary:
+                    List<string> pairs = new List<string>();
+                    foreach (DictionaryEntry pair in dictionary)
+                    {
+                        pairs.Add(Format(pair.Key) + "=" + Format(pair.Value));
+                    }
+                    return "{" + string.Join(", ", pairs) + "}";
+                case IEnumerable list:
+                    return "[" + string.Join(", ", list.Cast<object>().Select(Format)) + "]";
+                case Delegate del:
+                    return del.GetType().Name;
+                case IFormattable formattable:
+                    return formattable.ToString(null, CultureInfo.InvariantCulture);
+                default:
+                    return value.ToString();
             }
         }
     }

@@ -9,42 +9,20 @@ namespace UnityEngine
 {
     public class Object
     {
-        private string objectName = "";
         internal bool destroyed;
         internal bool dying;
 
-        public virtual string name
-        {
-            get { return objectName; }
-            set { objectName = value; }
-        }
-
-        internal static bool Alive(Object obj)
-        {
-            return !(obj is null) && !obj.destroyed;
-        }
+        public virtual string name { get; set; } = "";
 
         public static implicit operator bool(Object exists)
         {
-            return Alive(exists);
+            return !(exists is null) && !exists.destroyed;
         }
 
         /// <summary>A destroyed object equals null, as in Unity.</summary>
         public static bool operator ==(Object x, Object y)
         {
-            if (x is null && y is null)
-            {
-                return true;
-            }
-            if (y is null)
-            {
-                return !Alive(x);
-            }
-            if (x is null)
-            {
-                return !Alive(y);
-            }
-            return ReferenceEquals(x, y);
+            return x is null || y is null ? !x && !y : ReferenceEquals(x, y);
         }
 
         public static bool operator !=(Object x, Object y)
@@ -54,11 +32,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            if (other is null)
-            {
-                return this == null;
-            }
-            return other is Object o && this == o;
+            return other is null ? !this : other is Object o && this == o;
         }
 
         public override int GetHashCode()
@@ -101,37 +75,6 @@ namespace UnityEngine
         public override string name
         {
             get { return owner is null ? base.name : owner.name; }
-            set
-            {
-                if (owner is null)
-                {
-                    base.name = value;
-                }
-                else
-                {
-                    owner.name = value;
-                }
-            }
-        }
-
-        public T GetComponent<T>()
-        {
-            return owner is null ? default(T) : owner.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return owner is null ? null : owner.GetComponent(type);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            owner.SendMessage(methodName, value);
         }
     }
 
@@ -164,23 +107,15 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledValue && !destroyed && !(owner is null) && owner.activeSelf; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (routine == null)
+            if (destroyed || !owner || !owner.activeSelf)
             {
-                throw new ArgumentNullException(nameof(routine));
-            }
-            if (!CanRunCoroutines())
-            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive or destroyed");
                 return null;
             }
             return Scheduler.Start(this, routine);
@@ -189,57 +124,13 @@ namespace UnityEngine
         /// <summary>Runs the method of that name (private included) that returns an IEnumerator.</summary>
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartNamed(methodName, new object[0]);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            return StartNamed(methodName, new object[] { value });
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Scheduler.Stop(routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Scheduler.StopOwner(this);
-        }
-
-        private Coroutine StartNamed(string methodName, object[] args)
-        {
-            MethodInfo method = Messages.Find(GetType(), methodName, args);
+            MethodInfo method = Messages.Find(GetType(), methodName, new object[0]);
             if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started: no method returning IEnumerator on " + GetType().Name);
                 return null;
             }
-            if (!CanRunCoroutines())
-            {
-                return null;
-            }
-            IEnumerator routine;
-            try
-            {
-                routine = (IEnumerator)method.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-                return null;
-            }
-            return routine == null ? null : Scheduler.Start(this, routine);
-        }
-
-        private bool CanRunCoroutines()
-        {
-            if (destroyed || owner is null || owner.destroyed || !owner.activeSelf)
-            {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive or destroyed");
-                return false;
-            }
-            return true;
+            return StartCoroutine((IEnumerator)method.Invoke(this, null));
         }
     }
 
@@ -264,10 +155,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool active = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -277,11 +164,6 @@ namespace UnityEngine
         public bool activeSelf
         {
             get { return active; }
-        }
-
-        public bool activeInHierarchy
-        {
-            get { return active && !destroyed; }
         }
 
         /// <summary>Sends OnEnable (and Awake the first time) or OnDisable to the components; deactivating stops their coroutines.</summary>
@@ -313,19 +195,10 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Awake runs at once when the object is active, then OnEnable; Start comes before its first Update.</summary>
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        /// <summary>Awake runs at once when the object is active, then OnEnable; Start comes before its first Update.</summary>
-        public Component AddComponent(Type componentType)
-        {
-            if (!typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-            {
-                throw new ArgumentException("AddComponent needs a concrete Component type, not " + componentType.FullName);
-            }
-            Component component = (Component)Activator.CreateInstance(componentType, true);
+            T component = (T)Activator.CreateInstance(typeof(T), true);
             component.owner = this;
             components.Add(component);
             if (active && !destroyed)
@@ -337,20 +210,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            Component found = GetComponent(typeof(T));
-            return found is null ? default(T) : (T)(object)found;
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (Component component in components)
-            {
-                if (!component.destroyed && type.IsInstanceOfType(component))
-                {
-                    return component;
-                }
-            }
-            return null;
+            return (T)(object)components.Find(component => !component.destroyed && component is T);
         }
 
         /// <summary>The first active object of that name.</summary>
@@ -430,11 +290,6 @@ namespace UnityEngine
                 }
                 return instance;
             }
-            set
-            {
-                shared = value;
-                instance = value;
-            }
         }
     }
 
@@ -445,14 +300,12 @@ namespace UnityEngine
         public Material(Shader shader)
         {
             this.shader = shader;
-            name = "New Material";
         }
 
         public Material(Material source)
         {
             shader = source.shader;
             ownQueue = source.ownQueue;
-            name = source.name + " (Instance)";
         }
 
         public Shader shader { get; set; }
@@ -460,7 +313,7 @@ namespace UnityEngine
         /// <summary>Its own value once set, else the shader's.</summary>
         public int renderQueue
         {
-            get { return ownQueue ?? (shader is null ? 2000 : shader.renderQueue); }
+            get { return ownQueue ?? shader.renderQueue; }
             set { ownQueue = value; }
         }
     }
@@ -470,40 +323,18 @@ namespace UnityEngine
         public int renderQueue { get; set; } = 2000;
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public class TooltipAttribute : PropertyAttribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-
-        public RequireComponent(Type requiredComponent)
-        {
-            m_Type0 = requiredComponent;
-        }
     }
 }

@@ -23,9 +23,9 @@ public class SdkServicesTests
 
     private static void Finished() => SWAccessManager.Instance.SendMessage("OnWebViewFinished");
 
-    private static void LogIn(string uid)
+    private static void LogIn(string uid, bool verified = false)
     {
-        PlayerPrefs.SetString("6wAccessToken", "sdk-token-" + uid);
+        Game.StoreSdkAccount(uid, verified);
         SWAccessManager.Instance.StartEntrance();
         Game.Until(() => SWAccessManager.userInfo.userId == uid);
     }
@@ -36,17 +36,16 @@ public class SdkServicesTests
         Game.Start("flow=normal");
         List<string> seen = Listen();
         int n = Game.Servers.RestEvents.Count;
-        PlayerPrefs.SetString("6wAccessToken", "sdk-token-700001");
+        Game.StoreSdkAccount("700101", true);
         SWAccessManager.Instance.StartEntrance();
-        LogIn("700001");
+        LogIn("700101", true);
         Assert.True(Game.Logged("StartEntrance Error (loginFlowDone == false)"));
         Assert.Equal(new[] { "onLoginSuccess" }, seen);
         Assert.Equal(SWUserInfo.UserType.Registered, SWAccessManager.userInfo.userType);
-        Assert.Equal("700001", PlayerPrefs.GetString("6wUserId"));
-        Assert.Contains("access?app_key=dalnerio-app-key&uid=700001&access_token=sdk-token-700001", SdkTests.Rest(n, 1));
+        Assert.Equal("700101", PlayerPrefs.GetString("6wUserId"));
+        Assert.Contains("access?app_key=dalnerio-app-key&uid=700101&access_token=token-700101", SdkTests.Rest(n, 1));
 
-        Game.Servers.AddAccount("700002", "sdk-token-700002", false);
-        LogIn("700002");
+        LogIn("700102");
         Assert.Equal(SWUserInfo.UserType.Guest, SWAccessManager.userInfo.userType);
 
         PlayerPrefs.DeleteKey("6wAccessToken");
@@ -56,7 +55,7 @@ public class SdkServicesTests
 
         Game.Start("flow=normal");
         seen = Listen();
-        Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:1");
+        Game.Unreachable();
         SWAccessManager.Instance.StartEntrance();
         Game.Until(() => seen.Count > 0);
         Assert.Equal(new[] { "onLoginError" }, seen);
@@ -100,9 +99,9 @@ public class SdkServicesTests
     public void AccountButtonOpensTheInGameUrlUntilLogout()
     {
         Game.Start("flow=normal");
-        LogIn("700001");
+        LogIn("700103");
         SWAccessManager.Instance.DranoNexButtonCommand();
-        Assert.True(Game.Recorded("CustomTabsActivity.startActivityWithUrl(https://account-api.example/v1/dalnerio-app-key/ingame?uid=700001&access_token=sdk-token-700001, true)"));
+        Assert.True(Game.Recorded("CustomTabsActivity.startActivityWithUrl(https://account-api.example/v1/dalnerio-app-key/ingame?uid=700103&access_token=token-700103, true)"));
         SWAccessManager.Instance.ClearPlayerPrefs();
         Assert.False(SWAccessManager.userInfo.isLoggedIn());
         Assert.False(PlayerPrefs.HasKey("6wUserId"));
@@ -131,6 +130,7 @@ public class SdkServicesTests
         Assert.Equal("appid=com.dalnerio.game gudid=700001 udid=9f3c2a7b1d4e5f60 vid=38400000-8cf0-11bd-b23e-10b96e40000d token=push-1",
             string.Join(" ", Assert.Single(Game.Servers.DeviceTokens.Skip(n)).Select(p => p.Key + "=" + p.Value)));
         Assert.True(Game.Recorded("Adjust.setDeviceToken(push-1)"));
+        Assert.True(Game.Recorded("AppsFlyer.updateServerUninstallToken(push-1)"));
         Assert.True(Game.Recorded("HelpshiftSdk.registerDeviceToken(push-1)"));
 
         int b = Game.Servers.BadgeResets.Count;
@@ -173,7 +173,7 @@ public class SdkServicesTests
         SWSDK.VerifyResult result = new SWSDK.VerifyResult();
         Game.Run(SWSDK.VerifyPurchase("sku1", "receipt-paid", "sig", result));
         Assert.True(result.val);
-        Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:1");
+        Game.Unreachable();
         Game.Run(SWSDK.VerifyPurchase("sku1", "receipt-paid", "sig", v => valid = v));
         Assert.False(valid);
     }

@@ -87,7 +87,7 @@ public class SdkTests
     {
         Game.Start("flow=normal");
         int n = Game.Servers.RestEvents.Count;
-        PlayerPrefs.SetString("6wAccessToken", "sdk-token-700001");
+        Game.StoreSdkAccount("700201");
         SWAccessManager.Instance.StartEntrance();
         Game.Until(() => SWAccessManager.userInfo.isLoggedIn());
         SWSDK.LogLevel(1, "pvp");

@@ -21,6 +21,11 @@ public class AppsFlyer : MonoBehaviour
         CallRecord.Add("AppsFlyer", "setAppID", appID);
     }
 
+    public static void updateServerUninstallToken(string token)
+    {
+        CallRecord.Add("AppsFlyer", "updateServerUninstallToken", token);
+    }
+
     public static void init(string devKey)
     {
         CallRecord.Add("AppsFlyer", "init", devKey);

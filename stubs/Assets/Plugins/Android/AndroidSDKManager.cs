@@ -21,6 +21,21 @@ namespace solroria.game.hos
             CallRecord.Add("AndroidSDKManager", "onWillInitGame");
         }
 
+        public static void onWillCloseGame()
+        {
+            CallRecord.Add("AndroidSDKManager", "onWillCloseGame");
+        }
+
+        public static void onApplicationResume()
+        {
+            CallRecord.Add("AndroidSDKManager", "onApplicationResume");
+        }
+
+        public static void logoutSDK()
+        {
+            CallRecord.Add("AndroidSDKManager", "logoutSDK");
+        }
+
         public static void Enqueue(string json)
         {
             CallRecord.Add("AndroidSDKManager", "Enqueue", json);
