@@ -1,5 +1,4 @@
-// Stand-in for the servers that are not here: the little JSON the stand-ins write and read,
-// done with System.Text.Json.
+// Stand-in for the servers that are not here: the little JSON the stand-ins write and read.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,20 +12,11 @@ namespace Servers
 {
     internal static class Json
     {
-        private static readonly JsonWriterOptions options = new JsonWriterOptions
-        {
-            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
-        };
-
-        /// <summary>
-        /// Writes dictionaries (in insertion order), lists, strings, numbers, bools and null.
-        /// A float is always written with a decimal point ("25.0"), so JSON readers that tell
-        /// integers from reals (LitJson) see a real.
-        /// </summary>
+        // A float always has a decimal point ("25.0"), so LitJson reads a real.
         public static string Write(object value)
         {
             MemoryStream buffer = new MemoryStream();
-            using (Utf8JsonWriter writer = new Utf8JsonWriter(buffer, options))
+            using (Utf8JsonWriter writer = new Utf8JsonWriter(buffer, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
             {
                 WriteValue(writer, value);
             }
@@ -35,60 +25,48 @@ namespace Servers
 
         private static void WriteValue(Utf8JsonWriter writer, object value)
         {
-            if (value == null)
+            switch (value)
             {
-                writer.WriteNullValue();
-            }
-            else if (value is string)
-            {
-                writer.WriteStringValue((string)value);
-            }
-            else if (value is bool)
-            {
-                writer.WriteBooleanValue((bool)value);
-            }
-            else if (value is float || value is double)
-            {
-                string text = Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture);
-                if (text.IndexOf('.') < 0 && text.IndexOf('E') < 0)
-                {
-                    text += ".0";
-                }
-                writer.WriteRawValue(text);
-            }
-            else if (value is int || value is long)
-            {
-                writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
-            }
-            else if (value is IDictionary)
-            {
-                writer.WriteStartObject();
-                foreach (DictionaryEntry entry in (IDictionary)value)
-                {
-                    writer.WritePropertyName((string)entry.Key);
-                    WriteValue(writer, entry.Value);
-                }
-                writer.WriteEndObject();
-            }
-            else if (value is IEnumerable)
-            {
-                writer.WriteStartArray();
-                foreach (object item in (IEnumerable)value)
-                {
-                    WriteValue(writer, item);
-                }
-                writer.WriteEndArray();
-            }
-            else
-            {
-                writer.WriteStringValue(Convert.ToString(value, CultureInfo.InvariantCulture));
+                case null:
+                    writer.WriteNullValue();
+                    break;
+                case string text:
+                    writer.WriteStringValue(text);
+                    break;
+                case bool flag:
+                    writer.WriteBooleanValue(flag);
+                    break;
+                case float or double:
+                    string real = Convert.ToDouble(value).ToString("R", CultureInfo.InvariantCulture);
+                    writer.WriteRawValue(real.Contains('.') || real.Contains('E') ? real : real + ".0");
+                    break;
+                case int or long:
+                    writer.WriteNumberValue(Convert.ToInt64(value));
+                    break;
+                case IDictionary dictionary:
+                    writer.WriteStartObject();
+                    foreach (DictionaryEntry entry in dictionary)
+                    {
+                        writer.WritePropertyName((string)entry.Key);
+                        WriteValue(writer, entry.Value);
+                    }
+                    writer.WriteEndObject();
+                    break;
+                case IEnumerable list:
+                    writer.WriteStartArray();
+                    foreach (object item in list)
+                    {
+                        WriteValue(writer, item);
+                    }
+                    writer.WriteEndArray();
+                    break;
+                default:
+                    writer.WriteStringValue(Convert.ToString(value, CultureInfo.InvariantCulture));
+                    break;
             }
         }
 
-        /// <summary>
-        /// Reads a JSON object into its top-level values as text: strings as they are, numbers
-        /// and everything else as their JSON text. Null when the text is not a JSON object.
-        /// </summary>
+        // Top-level values as text: strings as they are, the rest as JSON; null when not an object.
         public static Dictionary<string, string> ReadObject(string text)
         {
             Dictionary<string, string> values = new Dictionary<string, string>();
@@ -100,10 +78,6 @@ namespace Servers
             {
                 using (JsonDocument document = JsonDocument.Parse(text))
                 {
-                    if (document.RootElement.ValueKind != JsonValueKind.Object)
-                    {
-                        return null;
-                    }
                     foreach (JsonProperty property in document.RootElement.EnumerateObject())
                     {
                         JsonValueKind kind = property.Value.ValueKind;
@@ -113,7 +87,7 @@ namespace Servers
                     }
                 }
             }
-            catch (JsonException)
+            catch (Exception e) when (e is JsonException || e is InvalidOperationException)
             {
                 return null;
             }

@@ -19,7 +19,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Counts game time (Time.time), not real time.</summary>
+    // Counts game time, not real time.
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
@@ -34,7 +34,6 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Waits while keepWaiting is true, checked once a frame.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -56,51 +55,32 @@ namespace UnityEngine
 
     internal static class Scheduler
     {
-        private enum Wait
-        {
-            NextFrame,
-            Seconds,
-            EndOfFrame,
-            Routine
-        }
-
         private sealed class Routine
         {
             public MonoBehaviour owner;
             public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-            public Coroutine handle;
-            public Wait wait;
-            public int yieldFrame;
-            public double until;
-            public Coroutine awaited;
+            public readonly Coroutine handle = new Coroutine();
+            public bool endOfFrame;
+            public Func<bool> ready;
         }
 
         private static readonly List<Routine> routines = new List<Routine>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator enumerator)
         {
-            Routine routine = new Routine { owner = owner, handle = new Coroutine() };
+            Routine routine = new Routine { owner = owner };
             routine.stack.Push(enumerator);
             routines.Add(routine);
             Step(routine);
             return routine.handle;
         }
 
-        internal static void Stop(Coroutine handle)
-        {
-            if (handle == null)
-            {
-                return;
-            }
-            handle.done = true;
-            routines.RemoveAll(r => r.handle == handle);
-        }
-
+        // null: all routines.
         internal static void StopOwner(MonoBehaviour owner)
         {
             foreach (Routine routine in routines)
             {
-                if (ReferenceEquals(routine.owner, owner))
+                if (owner is null || ReferenceEquals(routine.owner, owner))
                 {
                     routine.handle.done = true;
                 }
@@ -108,51 +88,16 @@ namespace UnityEngine
             routines.RemoveAll(r => r.handle.done);
         }
 
-        internal static void Clear()
-        {
-            foreach (Routine routine in routines)
-            {
-                routine.handle.done = true;
-            }
-            routines.Clear();
-        }
-
-        /// <summary>Resumes each routine whose wait is over, at most once per phase.</summary>
         internal static void RunPhase(bool endOfFrame)
         {
             foreach (Routine routine in routines.ToArray())
             {
-                if (routine.handle.done)
-                {
-                    continue;
-                }
-                MonoBehaviour owner = routine.owner;
-                if (owner.destroyed || owner.gameObject is null || owner.gameObject.destroyed || !owner.gameObject.activeSelf)
-                {
-                    routine.handle.done = true;
-                    continue;
-                }
-                if (Ready(routine, endOfFrame))
+                if (!routine.handle.done && (endOfFrame ? routine.endOfFrame : !routine.endOfFrame && routine.ready()))
                 {
                     Step(routine);
                 }
             }
             routines.RemoveAll(r => r.handle.done);
-        }
-
-        private static bool Ready(Routine routine, bool endOfFrame)
-        {
-            switch (routine.wait)
-            {
-                case Wait.EndOfFrame:
-                    return endOfFrame;
-                case Wait.Seconds:
-                    return !endOfFrame && UnityHost.gameTime + 1e-6 >= routine.until;
-                case Wait.Routine:
-                    return !endOfFrame && routine.awaited.done;
-                default:
-                    return !endOfFrame && routine.yieldFrame < UnityHost.frame;
-            }
         }
 
         private static void Step(Routine routine)
@@ -186,15 +131,12 @@ namespace UnityEngine
                     continue;
                 }
                 object yielded = top.Current;
-                routine.yieldFrame = UnityHost.frame;
+                int frame = UnityHost.frame;
+                routine.endOfFrame = yielded is WaitForEndOfFrame;
                 if (yielded is WaitForSeconds seconds)
                 {
-                    routine.wait = Wait.Seconds;
-                    routine.until = UnityHost.gameTime + seconds.seconds;
-                }
-                else if (yielded is WaitForEndOfFrame)
-                {
-                    routine.wait = Wait.EndOfFrame;
+                    double until = UnityHost.gameTime + seconds.seconds;
+                    routine.ready = () => UnityHost.gameTime + 1e-6 >= until;
                 }
                 else if (yielded is Coroutine awaited)
                 {
@@ -202,19 +144,17 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    routine.wait = Wait.Routine;
-                    routine.awaited = awaited;
+                    routine.ready = () => awaited.done;
                 }
                 else if (yielded is IEnumerator nested)
                 {
-                    // A nested IEnumerator (also a CustomYieldInstruction or a WWW) runs in place and
-                    // takes its first step at once, as StartCoroutine would.
+                    // Also a CustomYieldInstruction or a WWW: runs in place, its first step at once.
                     routine.stack.Push(nested);
                     continue;
                 }
                 else
                 {
-                    routine.wait = Wait.NextFrame;
+                    routine.ready = () => frame < UnityHost.frame;
                 }
                 return;
             }

@@ -1,7 +1,4 @@
-// Stand-in for the Unity engine (not rebuilt): UnityEngine.Events, listeners invoked in the order
-// they were added.
-using System.Collections.Generic;
-
+// Stand-in for the Unity engine (not rebuilt): UnityEngine.Events, listeners called in the order added.
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
@@ -10,58 +7,42 @@ namespace UnityEngine.Events
 
     public class UnityEvent
     {
-        private readonly List<UnityAction> listeners = new List<UnityAction>();
+        private UnityAction listeners;
 
         public void AddListener(UnityAction call)
         {
-            listeners.Add(call);
+            listeners += call;
         }
 
         public void RemoveListener(UnityAction call)
         {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
+            listeners -= call;
         }
 
         public void Invoke()
         {
-            foreach (UnityAction call in listeners.ToArray())
-            {
-                call();
-            }
+            listeners?.Invoke();
         }
     }
 
-    /// <summary>Abstract in Unity; a plain class here, so it may be used as it is or subclassed.</summary>
+    // Abstract in Unity; a plain class here, so it may be used as it is.
     public class UnityEvent<T0>
     {
-        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        private UnityAction<T0> listeners;
 
         public void AddListener(UnityAction<T0> call)
         {
-            listeners.Add(call);
+            listeners += call;
         }
 
         public void RemoveListener(UnityAction<T0> call)
         {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
+            listeners -= call;
         }
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> call in listeners.ToArray())
-            {
-                call(arg0);
-            }
+            listeners?.Invoke(arg0);
         }
     }
 }

@@ -9,31 +9,27 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    /// <summary>The host's entry; call it from one thread only: game code runs only inside these calls.</summary>
+    // The host's entry. Call it from one thread only: game code runs only inside these calls.
     public static class UnityHost
     {
         public const float FrameStep = 0.05f;
 
-        // Real milliseconds a frame waits at its end while a WWW is in flight, so local replies come within a few frames.
-        private const int RequestWaitMs = 10;
-
         internal static int frame;
         internal static double gameTime;
 
-        private static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> frameKeys = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> frameKeys = new HashSet<KeyCode>();
         private static readonly List<string> pendingClicks = new List<string>();
-        private static readonly List<string> frameClicks = new List<string>();
-        private static bool inOnGUI;
+        internal static readonly List<string> frameClicks = new List<string>();
+        internal static bool inOnGUI;
 
         public static int RequestsInFlight
         {
             get { return WWW.InFlight; }
         }
 
-        /// <summary>Every Debug line as printed: "[Log] ...", "[Warning] ..." or "[Error] ...".</summary>
         public static List<string> Log { get; } = new List<string>();
 
         public static void RunFrame()
@@ -70,10 +66,10 @@ namespace UnityEngine
                 DestroyNow(obj);
             }
             frameKeys.Clear();
-            WWW.AwaitAny(RequestWaitMs);
+            // While a WWW is in flight, at most 10 real ms: local replies come within a few frames.
+            WWW.AwaitAny(10);
         }
 
-        /// <summary>Runs frames until the condition holds (checked before each frame) or the game time passes; returns the condition.</summary>
         public static bool RunUntil(Func<bool> condition, float gameSeconds)
         {
             double end = gameTime + gameSeconds;
@@ -93,13 +89,11 @@ namespace UnityEngine
             RunUntil(() => false, gameSeconds);
         }
 
-        /// <summary>Input.GetKeyDown(key) is true during the next frame only.</summary>
         public static void PressKey(KeyCode key)
         {
             pendingKeys.Add(key);
         }
 
-        /// <summary>GUI.Button with this label returns true once, in the next frame's OnGUI.</summary>
         public static void ClickButton(string label)
         {
             pendingClicks.Add(label);
@@ -115,10 +109,6 @@ namespace UnityEngine
             Broadcast("OnApplicationQuit");
         }
 
-        /// <summary>
-        /// Destroys every object at once, then clears coroutines, time, input, PlayerPrefs, the Resources
-        /// cache, CallRecord, Log and the billing switches. Application.platform stays.
-        /// </summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray())
@@ -141,31 +131,6 @@ namespace UnityEngine
             {
                 Log.Clear();
             }
-        }
-
-        internal static bool KeyDown(KeyCode key)
-        {
-            return frameKeys.Contains(key);
-        }
-
-        internal static bool TakeClick(string label)
-        {
-            return inOnGUI && frameClicks.Remove(label);
-        }
-
-        internal static void Register(GameObject go)
-        {
-            objects.Add(go);
-        }
-
-        internal static IEnumerable<GameObject> AllObjects()
-        {
-            return objects.ToArray();
-        }
-
-        internal static GameObject FindObject(string name)
-        {
-            return objects.Find(go => go.activeSelf && go.name == name);
         }
 
         internal static void QueueDestroy(Object obj)
@@ -207,7 +172,6 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
-        /// <summary>The component's object became active or it was enabled: Awake the first time, then OnEnable.</summary>
         internal static void Activate(Component component)
         {
             if (!component.awoken)
@@ -265,7 +229,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Messages found by name on the object's own classes (private included).</summary>
     internal static class Messages
     {
         private static readonly Dictionary<(Type, string), List<MethodInfo>> cache = new Dictionary<(Type, string), List<MethodInfo>>();
@@ -303,7 +266,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>An exception is logged, never thrown on; an IEnumerator result runs as a coroutine.</summary>
         internal static void Invoke(Object target, MethodInfo method, object[] args)
         {
             try
@@ -342,11 +304,10 @@ namespace UnityEngine
     {
         public static bool GetKeyDown(KeyCode key)
         {
-            return UnityHost.KeyDown(key);
+            return UnityHost.frameKeys.Contains(key);
         }
     }
 
-    /// <summary>Nothing is drawn, so a Rect is only taken.</summary>
     public struct Rect
     {
         public Rect(float x, float y, float width, float height)
@@ -358,7 +319,7 @@ namespace UnityEngine
     {
         public static bool Button(Rect position, string text)
         {
-            return UnityHost.TakeClick(text);
+            return UnityHost.inOnGUI && UnityHost.frameClicks.Remove(text);
         }
     }
 
@@ -395,13 +356,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>What the other stand-ins (vendor SDKs, device classes) were asked, for the host and tests to read.</summary>
+    // What the other stand-ins (vendor SDKs, device classes) were asked, for the host and tests to read.
     public static class CallRecord
     {
-        /// <summary>Lines "who.method(arg1, arg2)".</summary>
         public static List<string> Entries { get; } = new List<string>();
 
-        /// <summary>Stores and logs "who.method(args)": null as null, dictionaries as {k=v, ...}, lists as [a, b].</summary>
         public static void Add(string who, string method, params object[] args)
         {
             string line = who + "." + method + "(" + string.Join(", ", (args ?? new object[] { null }).Select(Format)) + ")";

@@ -19,7 +19,7 @@ namespace UnityEngine
             return !(exists is null) && !exists.destroyed;
         }
 
-        /// <summary>A destroyed object equals null, as in Unity.</summary>
+        // A destroyed object equals null, as in Unity.
         public static bool operator ==(Object x, Object y)
         {
             return x is null || y is null ? !x && !y : ReferenceEquals(x, y);
@@ -45,7 +45,7 @@ namespace UnityEngine
             return name + " (" + GetType().FullName + ")";
         }
 
-        /// <summary>Takes effect at the end of the current frame.</summary>
+        // Takes effect at the end of the frame.
         public static void Destroy(Object obj)
         {
             UnityHost.QueueDestroy(obj);
@@ -76,6 +76,16 @@ namespace UnityEngine
         {
             get { return owner is null ? base.name : owner.name; }
         }
+
+        public void SendMessage(string methodName)
+        {
+            owner.SendMessage(methodName);
+        }
+
+        public void SendMessage(string methodName, object value)
+        {
+            owner.SendMessage(methodName, value);
+        }
     }
 
     public class Behaviour : Component
@@ -88,20 +98,12 @@ namespace UnityEngine
             get { return enabledValue; }
             set
             {
-                if (enabledValue == value)
-                {
-                    return;
-                }
                 enabledValue = value;
-                if (owner is null || destroyed || !owner.activeSelf || !awoken)
-                {
-                    return;
-                }
-                if (value)
+                if (awoken && value)
                 {
                     UnityHost.Activate(this);
                 }
-                else
+                else if (awoken)
                 {
                     UnityHost.Deactivate(this);
                 }
@@ -121,7 +123,6 @@ namespace UnityEngine
             return Scheduler.Start(this, routine);
         }
 
-        /// <summary>Runs the method of that name (private included) that returns an IEnumerator.</summary>
         public Coroutine StartCoroutine(string methodName)
         {
             MethodInfo method = Messages.Find(GetType(), methodName, new object[0]);
@@ -153,30 +154,25 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        private bool active = true;
 
         public GameObject(string name)
         {
             this.name = name;
-            UnityHost.Register(this);
+            UnityHost.objects.Add(this);
         }
 
-        public bool activeSelf
-        {
-            get { return active; }
-        }
+        public bool activeSelf { get; private set; } = true;
 
-        /// <summary>Sends OnEnable (and Awake the first time) or OnDisable to the components; deactivating stops their coroutines.</summary>
         public void SetActive(bool value)
         {
-            if (active == value || destroyed)
+            if (activeSelf == value || destroyed)
             {
                 return;
             }
-            active = value;
+            activeSelf = value;
             foreach (Component component in components.ToArray())
             {
-                if (active != value || component.destroyed)
+                if (activeSelf != value || component.destroyed)
                 {
                     continue;
                 }
@@ -195,13 +191,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Awake runs at once when the object is active, then OnEnable; Start comes before its first Update.</summary>
         public T AddComponent<T>() where T : Component
         {
             T component = (T)Activator.CreateInstance(typeof(T), true);
             component.owner = this;
             components.Add(component);
-            if (active && !destroyed)
+            if (activeSelf && !destroyed)
             {
                 UnityHost.Activate(component);
             }
@@ -210,13 +205,17 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            return (T)(object)components.Find(component => !component.destroyed && component is T);
+            return (T)(object)GetComponent(typeof(T));
         }
 
-        /// <summary>The first active object of that name.</summary>
+        public Component GetComponent(Type type)
+        {
+            return components.Find(component => !component.destroyed && type.IsInstanceOfType(component));
+        }
+
         public static GameObject Find(string name)
         {
-            return UnityHost.FindObject(name);
+            return UnityHost.objects.Find(go => go.activeSelf && go.name == name);
         }
 
         public void SendMessage(string methodName)
@@ -224,7 +223,6 @@ namespace UnityEngine
             Deliver(methodName, new object[0]);
         }
 
-        /// <summary>Reaches every method of that name (private included) on every component: one taking the value, else one taking nothing.</summary>
         public void SendMessage(string methodName, object value)
         {
             Deliver(methodName, new object[] { value });
@@ -233,7 +231,7 @@ namespace UnityEngine
         private void Deliver(string methodName, object[] args)
         {
             bool received = false;
-            if (active && !destroyed)
+            if (activeSelf && !destroyed)
             {
                 foreach (Component component in components.ToArray())
                 {
@@ -257,12 +255,11 @@ namespace UnityEngine
             }
             if (!received)
             {
-                Debug.LogError("SendMessage " + methodName + " has no receiver on '" + name + "'" + (active ? "" : " (inactive)"));
+                Debug.LogError("SendMessage " + methodName + " has no receiver on '" + name + "'" + (activeSelf ? "" : " (inactive)"));
             }
         }
     }
 
-    /// <summary>Renderer stand-in: holds materials only.</summary>
     public class Renderer : Component
     {
         private Material shared;
@@ -278,7 +275,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The first read makes this renderer its own copy of the shared material.</summary>
         public Material material
         {
             get
@@ -308,9 +304,8 @@ namespace UnityEngine
             ownQueue = source.ownQueue;
         }
 
-        public Shader shader { get; set; }
+        public Shader shader { get; }
 
-        /// <summary>Its own value once set, else the shader's.</summary>
         public int renderQueue
         {
             get { return ownQueue ?? shader.renderQueue; }

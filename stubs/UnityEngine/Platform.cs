@@ -7,7 +7,6 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -24,14 +23,12 @@ namespace UnityEngine
     {
         private static string dataPath;
 
-        /// <summary>WindowsEditor unless the host sets another.</summary>
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsEditor;
 
-        public static string version { get; set; } = "1.0.0";
+        public static string version { get; } = "1.0.0";
 
-        public static string bundleIdentifier { get; set; } = "com.dalnerio.game";
+        public static string bundleIdentifier { get; } = "com.dalnerio.game";
 
-        /// <summary>A folder of this process under the temp folder, created on first use.</summary>
         public static string persistentDataPath
         {
             get
@@ -45,12 +42,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Writes a blank 1x1 white PNG at persistentDataPath/filename (there is no renderer).</summary>
+        // A blank 1x1 PNG: there is no renderer.
         public static void CaptureScreenshot(string filename)
         {
-            string path = Path.Combine(persistentDataPath, filename);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC"));
+            File.WriteAllBytes(Path.Combine(persistentDataPath, filename), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC"));
         }
     }
 
@@ -60,22 +55,9 @@ namespace UnityEngine
         {
             get
             {
-                try
-                {
-                    const string dmi = "/sys/devices/virtual/dmi/id/product_name";
-                    if (File.Exists(dmi))
-                    {
-                        string product = File.ReadAllText(dmi).Trim();
-                        if (product.Length > 0)
-                        {
-                            return product;
-                        }
-                    }
-                }
-                catch (Exception)
-                {
-                }
-                return Environment.MachineName;
+                const string dmi = "/sys/devices/virtual/dmi/id/product_name";
+                string product = File.Exists(dmi) ? File.ReadAllText(dmi).Trim() : "";
+                return product.Length > 0 ? product : Environment.MachineName;
             }
         }
 
@@ -87,58 +69,33 @@ namespace UnityEngine
 
     public struct NetworkPlayer
     {
-        private readonly string address;
-
-        internal NetworkPlayer(string address)
-        {
-            this.address = address;
-        }
-
-        public string ipAddress
-        {
-            get { return address; }
-        }
+        public string ipAddress { get; internal set; }
     }
 
     public static class Network
     {
-        /// <summary>The machine's first IPv4 address on an interface that is up (loopback if none other).</summary>
         public static NetworkPlayer player
         {
             get
             {
-                string found = null;
-                try
+                foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
                 {
-                    foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+                    if (nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                     {
-                        if (nic.OperationalStatus != OperationalStatus.Up && nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-                        {
-                            continue;
-                        }
                         foreach (UnicastIPAddressInformation unicast in nic.GetIPProperties().UnicastAddresses)
                         {
-                            if (unicast.Address.AddressFamily != AddressFamily.InterNetwork)
+                            if (unicast.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
-                                continue;
+                                return new NetworkPlayer { ipAddress = unicast.Address.ToString() };
                             }
-                            if (nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-                            {
-                                return new NetworkPlayer(unicast.Address.ToString());
-                            }
-                            found = found ?? unicast.Address.ToString();
                         }
                     }
                 }
-                catch (Exception)
-                {
-                }
-                return new NetworkPlayer(found ?? "127.0.0.1");
+                return new NetworkPlayer { ipAddress = "127.0.0.1" };
             }
         }
     }
 
-    /// <summary>In memory only; UnityHost.Reset empties it.</summary>
     public static class PlayerPrefs
     {
         private static readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -148,12 +105,7 @@ namespace UnityEngine
             values[key] = value;
         }
 
-        public static string GetString(string key)
-        {
-            return GetString(key, "");
-        }
-
-        public static string GetString(string key, string defaultValue)
+        public static string GetString(string key, string defaultValue = "")
         {
             return values.TryGetValue(key, out object value) && value is string s ? s : defaultValue;
         }
@@ -163,12 +115,7 @@ namespace UnityEngine
             values[key] = value;
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
+        public static int GetInt(string key, int defaultValue = 0)
         {
             return values.TryGetValue(key, out object value) && value is int i ? i : defaultValue;
         }
@@ -187,61 +134,30 @@ namespace UnityEngine
         {
             values.Clear();
         }
-
-        public static void Save()
-        {
-        }
     }
 
     public static class Random
     {
-        /// <summary>max is exclusive.</summary>
         public static int Range(int min, int max)
         {
             return max <= min ? min : System.Random.Shared.Next(min, max);
-        }
-
-        /// <summary>max is inclusive.</summary>
-        public static float Range(float min, float max)
-        {
-            return min + (float)System.Random.Shared.NextDouble() * (max - min);
         }
     }
 
     public class TextAsset : Object
     {
-        private readonly byte[] data;
-
-        public TextAsset(byte[] data)
+        public TextAsset(string text)
         {
-            this.data = data;
+            this.text = text;
         }
 
-        public byte[] bytes
-        {
-            get { return data; }
-        }
-
-        public string text
-        {
-            get { return new UTF8Encoding(false).GetString(data).TrimStart('\uFEFF'); }
-        }
-
-        public override string ToString()
-        {
-            return text;
-        }
+        public string text { get; }
     }
 
-    /// <summary>
-    /// Loads the files under every folder named Resources below AppContext.BaseDirectory. A name is
-    /// the path below that folder without extension, or just the file name without extension.
-    /// A .asset file is JSON {"type": "Full.Type.Name", "fields": {...}} and loads as that
-    /// ScriptableObject; any other file loads as a TextAsset.
-    /// </summary>
+    // A .asset file is JSON {"type": "Full.Type.Name", "fields": {...}} and loads as that ScriptableObject.
     public static class Resources
     {
-        private static List<(string key, string path)> index;
+        private static Dictionary<string, string> index;
         private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
         public static Object Load(string path)
@@ -255,7 +171,7 @@ namespace UnityEngine
             {
                 return cached;
             }
-            Object asset = file.EndsWith(".asset", StringComparison.OrdinalIgnoreCase) ? LoadAsset(file) : new TextAsset(File.ReadAllBytes(file));
+            Object asset = file.EndsWith(".asset") ? LoadAsset(file) : new TextAsset(File.ReadAllText(file));
             if (asset is null)
             {
                 return null;
@@ -265,81 +181,39 @@ namespace UnityEngine
             return asset;
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
-        }
-
-        /// <summary>Every live object of that type: GameObjects and components, active or not, and loaded assets.</summary>
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
-            List<T> found = new List<T>();
-            foreach (GameObject go in UnityHost.AllObjects())
+            List<Object> found = new List<Object>();
+            foreach (GameObject go in UnityHost.objects)
             {
-                if (go is T asT)
-                {
-                    found.Add(asT);
-                }
-                foreach (Component component in go.components)
-                {
-                    if (component is T match && !component.destroyed)
-                    {
-                        found.Add(match);
-                    }
-                }
+                found.Add(go);
+                found.AddRange(go.components);
             }
-            foreach (Object asset in loaded.Values)
-            {
-                if (asset is T match && asset)
-                {
-                    found.Add(match);
-                }
-            }
-            return found.ToArray();
+            found.AddRange(loaded.Values);
+            return found.FindAll(obj => obj is T && obj).ConvertAll(obj => (T)obj).ToArray();
         }
 
         internal static void ClearCache()
         {
             loaded.Clear();
-            index = null;
         }
 
         private static string Locate(string name)
         {
             if (index == null)
             {
-                index = new List<(string, string)>();
-                string root = AppContext.BaseDirectory;
-                foreach (string folder in Directory.EnumerateDirectories(root, "Resources", SearchOption.AllDirectories))
+                index = new Dictionary<string, string>();
+                foreach (string folder in Directory.EnumerateDirectories(AppContext.BaseDirectory, "Resources", SearchOption.AllDirectories))
                 {
                     foreach (string file in Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories))
                     {
-                        if (file.EndsWith(".meta", StringComparison.OrdinalIgnoreCase))
-                        {
-                            continue;
-                        }
                         string relative = Path.GetRelativePath(folder, file).Replace(Path.DirectorySeparatorChar, '/');
-                        string key = relative.Substring(0, relative.Length - Path.GetExtension(relative).Length);
-                        index.Add((key, file));
+                        index.TryAdd(relative.Substring(0, relative.Length - Path.GetExtension(relative).Length), file);
                     }
                 }
             }
-            string wanted = name.Replace('\\', '/').Trim('/');
-            foreach ((string key, string path) in index)
-            {
-                if (key == wanted)
-                {
-                    return path;
-                }
-            }
-            foreach ((string key, string path) in index)
-            {
-                if (Path.GetFileNameWithoutExtension(path) == wanted)
-                {
-                    return path;
-                }
-            }
-            return null;
+            index.TryGetValue(name.Replace('\\', '/').Trim('/'), out string path);
+            return path;
         }
 
         private static Object LoadAsset(string file)
@@ -349,31 +223,17 @@ namespace UnityEngine
                 using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(file)))
                 {
                     JsonElement root = document.RootElement;
-                    string typeName = root.GetProperty("type").GetString();
-                    Type type = FindType(typeName);
-                    if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type))
-                    {
-                        Debug.LogError("Resources: no ScriptableObject type '" + typeName + "' for " + file);
-                        return null;
-                    }
+                    Type type = FindType(root.GetProperty("type").GetString());
                     ScriptableObject asset = ScriptableObject.CreateInstance(type);
-                    if (root.TryGetProperty("fields", out JsonElement fields))
+                    foreach (JsonProperty property in root.GetProperty("fields").EnumerateObject())
                     {
-                        foreach (JsonProperty property in fields.EnumerateObject())
-                        {
-                            FieldInfo field = type.GetField(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                            if (field == null)
-                            {
-                                Debug.LogWarning("Resources: " + type.Name + " has no field '" + property.Name + "' (" + file + ")");
-                                continue;
-                            }
-                            field.SetValue(asset, property.Value.Deserialize(field.FieldType));
-                        }
+                        FieldInfo field = type.GetField(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                        field.SetValue(asset, property.Value.Deserialize(field.FieldType));
                     }
                     return asset;
                 }
             }
-            catch (Exception e) when (e is JsonException || e is InvalidOperationException || e is KeyNotFoundException || e is NotSupportedException)
+            catch (Exception e)
             {
                 Debug.LogError("Resources: cannot read " + file + ": " + e.Message);
                 return null;
@@ -388,24 +248,6 @@ namespace UnityEngine
                 if (type != null)
                 {
                     return type;
-                }
-            }
-            Assembly entry = Assembly.GetEntryAssembly();
-            if (entry != null)
-            {
-                foreach (AssemblyName reference in entry.GetReferencedAssemblies())
-                {
-                    try
-                    {
-                        Type type = Assembly.Load(reference).GetType(fullName);
-                        if (type != null)
-                        {
-                            return type;
-                        }
-                    }
-                    catch (Exception)
-                    {
-                    }
                 }
             }
             return null;

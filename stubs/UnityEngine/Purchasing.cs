@@ -1,6 +1,5 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing; not rebuilt), a billing stand-in: a store that
-// knows the products it was configured with and answers every purchase unpaid, unless a test's own
-// call sets UnityPurchasing.ApprovePurchases.
+// Stand-in for Unity IAP (not rebuilt): a store that knows the products it was configured with and
+// answers every purchase unpaid, unless a test's own call sets UnityPurchasing.ApprovePurchases.
 using System;
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
@@ -10,34 +9,24 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseFailureReason
     {
         ProductUnavailable,
-        PurchasingUnavailable,
-        ExistingPurchasePending,
-        SignatureInvalid,
         UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public interface IStoreListener
@@ -64,28 +53,27 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
-        public string id { get; private set; }
+        public string id { get; }
 
-        public string storeSpecificId { get; private set; }
-
-        public ProductType type { get; private set; }
+        public string storeSpecificId
+        {
+            get { return id; }
+        }
     }
 
     public class Product
     {
-        internal Product(ProductDefinition definition)
+        internal Product(string id)
         {
-            this.definition = definition;
+            definition = new ProductDefinition(id);
         }
 
-        public ProductDefinition definition { get; private set; }
+        public ProductDefinition definition { get; }
 
         public bool availableToPurchase
         {
@@ -97,37 +85,16 @@ namespace UnityEngine.Purchasing
             get { return receipt != null; }
         }
 
-        /// <summary>After an approved purchase: {"Store":"GooglePlay","TransactionID":...,"Payload":"{\"json\":...,\"signature\":...}"}.</summary>
         public string receipt { get; internal set; }
-
-        public string transactionID { get; internal set; }
     }
 
     public class ProductCollection
     {
-        private readonly Product[] products;
+        internal readonly List<Product> products = new List<Product>();
 
-        internal ProductCollection(Product[] products)
-        {
-            this.products = products;
-        }
-
-        public Product[] all
-        {
-            get { return products; }
-        }
-
-        /// <summary>By id or store-specific id; null when there is none.</summary>
         public Product WithID(string id)
         {
-            foreach (Product product in products)
-            {
-                if (product.definition.id == id || product.definition.storeSpecificId == id)
-                {
-                    return product;
-                }
-            }
-            return null;
+            return products.Find(product => product.definition.id == id);
         }
     }
 
@@ -138,30 +105,20 @@ namespace UnityEngine.Purchasing
             this.purchasedProduct = purchasedProduct;
         }
 
-        public Product purchasedProduct { get; private set; }
+        public Product purchasedProduct { get; }
     }
 
     public class StandardPurchasingModule
     {
-        private static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
-
-        private StandardPurchasingModule()
-        {
-        }
-
         public static StandardPurchasingModule Instance()
         {
-            return instance;
+            return new StandardPurchasingModule();
         }
     }
 
     public class ConfigurationBuilder
     {
-        internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
-
-        private ConfigurationBuilder()
-        {
-        }
+        internal readonly ProductCollection products = new ProductCollection();
 
         public static ConfigurationBuilder Instance(StandardPurchasingModule module)
         {
@@ -170,9 +127,9 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            if (!definitions.Exists(d => d.id == id))
+            if (products.WithID(id) == null)
             {
-                definitions.Add(new ProductDefinition(id, id, type));
+                products.products.Add(new Product(id));
             }
             return this;
         }
@@ -180,30 +137,20 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        /// <summary>
-        /// False (the default, and after UnityHost.Reset): every purchase fails with PaymentDeclined.
-        /// True, set only by a test's own call: purchases succeed with a receipt.
-        /// </summary>
+        // Only a test's own call may set it; UnityHost.Reset clears it.
         public static bool ApprovePurchases;
 
-        /// <summary>A test's own hook: gets the purchase data (the receipt's Payload json) of each approved purchase.</summary>
+        // A test's own hook: gets the purchase data (the receipt's Payload json) of each approved purchase.
         public static Action<string> ReceiptIssued;
 
-        /// <summary>Answers at once: OnInitialized with the added products, or OnInitializeFailed(NoProductsAvailable) when there are none.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            List<Product> products = new List<Product>();
-            foreach (ProductDefinition definition in builder.definitions)
-            {
-                products.Add(new Product(definition));
-            }
-            Debug.Log("[UnityPurchasing] Initialize with " + products.Count + " product(s)");
-            if (products.Count == 0)
+            if (builder.products.products.Count == 0)
             {
                 listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
                 return;
             }
-            StoreController controller = new StoreController(listener, new ProductCollection(products.ToArray()));
+            StoreController controller = new StoreController { listener = listener, products = builder.products };
             listener.OnInitialized(controller, controller);
         }
     }
@@ -211,60 +158,34 @@ namespace UnityEngine.Purchasing
     internal sealed class StoreController : IStoreController, IExtensionProvider
     {
         private static readonly JsonSerializerOptions plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        private readonly IStoreListener listener;
+        internal IStoreListener listener;
 
-        internal StoreController(IStoreListener listener, ProductCollection products)
-        {
-            this.listener = listener;
-            this.products = products;
-        }
+        public ProductCollection products { get; internal set; }
 
-        public ProductCollection products { get; private set; }
-
-        /// <summary>Answers at once: OnPurchaseFailed(PaymentDeclined), or ProcessPurchase when purchases are approved.</summary>
         public void InitiatePurchase(Product product)
         {
-            if (product == null || products.WithID(product.definition.id) != product)
-            {
-                Debug.Log("[UnityPurchasing] InitiatePurchase: unknown product");
-                listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
-                return;
-            }
             if (!UnityPurchasing.ApprovePurchases)
             {
-                Debug.Log("[UnityPurchasing] InitiatePurchase " + product.definition.storeSpecificId + ": not paid (billing stand-in)");
+                Debug.Log("[UnityPurchasing] InitiatePurchase " + product.definition.id + ": not paid (billing stand-in)");
                 listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                 return;
             }
             string transaction = Guid.NewGuid().ToString();
-            string purchaseData = JsonSerializer.Serialize(new Dictionary<string, object>
+            string purchaseData = JsonSerializer.Serialize(new
             {
-                { "orderId", "GPA." + transaction },
-                { "packageName", Application.bundleIdentifier },
-                { "productId", product.definition.storeSpecificId },
-                { "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
-                { "purchaseState", 0 },
-                { "purchaseToken", Guid.NewGuid().ToString("N") }
+                orderId = "GPA." + transaction,
+                packageName = Application.bundleIdentifier,
+                productId = product.definition.id,
+                purchaseTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                purchaseState = 0,
+                purchaseToken = Guid.NewGuid().ToString("N")
             }, plain);
             byte[] signature = new byte[256];
             System.Random.Shared.NextBytes(signature);
-            string payload = JsonSerializer.Serialize(new Dictionary<string, string>
-            {
-                { "json", purchaseData },
-                { "signature", Convert.ToBase64String(signature) }
-            }, plain);
-            product.transactionID = transaction;
-            product.receipt = JsonSerializer.Serialize(new Dictionary<string, string>
-            {
-                { "Store", "GooglePlay" },
-                { "TransactionID", transaction },
-                { "Payload", payload }
-            }, plain);
-            Debug.Log("[UnityPurchasing] InitiatePurchase " + product.definition.storeSpecificId + ": approved, transaction " + transaction);
-            if (UnityPurchasing.ReceiptIssued != null)
-            {
-                UnityPurchasing.ReceiptIssued(purchaseData);
-            }
+            string payload = JsonSerializer.Serialize(new { json = purchaseData, signature = Convert.ToBase64String(signature) }, plain);
+            product.receipt = JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = transaction, Payload = payload }, plain);
+            Debug.Log("[UnityPurchasing] InitiatePurchase " + product.definition.id + ": approved, transaction " + transaction);
+            UnityPurchasing.ReceiptIssued?.Invoke(purchaseData);
             listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }
