@@ -181,6 +181,7 @@ public static class SDKManager
 				case FlowType.DranoNexIOS:
 				case FlowType.DranoNexEditor:
 				case FlowType.DranoNexAndroidNative:
+				case FlowType.DranoNexEditorNative:
 					// Resolved by name at runtime, so the result is null if no type with that name
 					// is present.
 					_editorBase = Type.GetType("DranoNexBase");
@@ -399,6 +400,7 @@ public static class SDKManager
 			CallIOSSDKManager(method, args);
 			break;
 		case FlowType.DranoNexEditor:
+		case FlowType.DranoNexEditorNative:
 			result = CallEditorBase(method, args);
 			break;
 		case FlowType.DranoNexAndroidNative:

@@ -107,6 +107,15 @@ public class SdkAdapterTests
         SDKManager.ClearChachedAccount();
         Assert.False(SDKManager.HasCachedAccount());
         Assert.Equal(string.Empty, SDKManager.GetSDKAccount());
+
+        Game.StoreSdkAccount("900208");
+        LoginSDK();
+        System.Func<bool> done = Game.Begin(SDKManager.Task_LogoutSDK());
+        Game.Until(() => Game.Dialog != null);
+        Game.Answer("confirm");
+        Game.Until(done);
+        Assert.False(SWAccessManager.userInfo.isLoggedIn());
+        Assert.False(SDKManager.HasCachedAccount());
     }
 
     [Fact]
