@@ -87,18 +87,26 @@ public static class DranoNexBase
 
     public static void onSystemButton(string name)
     {
+        SystemButton(name, UserMeta(helpshiftMetadata, "server_id", "user_id", "user_name", "user_level", "user_vip_level", "user_creation_date", "user_guild_name"));
+    }
+
+    /// <summary>
+    /// The help centre's player metadata from a JSON, under the given keys in UserMeta's order.
+    /// </summary>
+    internal static SWHelpshiftWrapper.UserMeta UserMeta(JsonData data, params string[] keys)
+    {
         SWHelpshiftWrapper.UserMeta meta = new SWHelpshiftWrapper.UserMeta();
-        if (helpshiftMetadata != null)
+        if (data != null)
         {
-            meta.serverId = helpshiftMetadata.TryGet("server_id", (string)null);
-            meta.userId = helpshiftMetadata.TryGet("user_id", (string)null);
-            meta.userName = helpshiftMetadata.TryGet("user_name", (string)null);
-            meta.userLevel = helpshiftMetadata.TryGet("user_level", (string)null);
-            meta.userVIPLevel = helpshiftMetadata.TryGet("user_vip_level", (string)null);
-            meta.userCreationDate = helpshiftMetadata.TryGet("user_creation_date", (string)null);
-            meta.userGuildName = helpshiftMetadata.TryGet("user_guild_name", (string)null);
+            meta.serverId = data.TryGet(keys[0], (string)null);
+            meta.userId = data.TryGet(keys[1], (string)null);
+            meta.userName = data.TryGet(keys[2], (string)null);
+            meta.userLevel = data.TryGet(keys[3], (string)null);
+            meta.userVIPLevel = data.TryGet(keys[4], (string)null);
+            meta.userCreationDate = data.TryGet(keys[5], (string)null);
+            meta.userGuildName = data.TryGet(keys[6], (string)null);
         }
-        SystemButton(name, meta);
+        return meta;
     }
 
     public static void onFacadeButton(string name)

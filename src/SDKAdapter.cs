@@ -98,14 +98,7 @@ public static class SDKAdapter
         CallUpstream("GameInfoBridge", "Get", null, delegate(string json)
         {
             JsonData info = JsonMapper.Instance.ToObject(json);
-            SWHelpshiftWrapper.UserMeta meta = new SWHelpshiftWrapper.UserMeta();
-            meta.serverId = info.TryGet("sid", (string)null);
-            meta.userId = info.TryGet("uid", (string)null);
-            meta.userName = info.TryGet("name", (string)null);
-            meta.userLevel = info.TryGet("level", (string)null);
-            meta.userVIPLevel = info.TryGet("vip", (string)null);
-            meta.userCreationDate = info.TryGet("time", (string)null);
-            meta.userGuildName = info.TryGet("club", (string)null);
+            SWHelpshiftWrapper.UserMeta meta = DranoNexBase.UserMeta(info, "sid", "uid", "name", "level", "vip", "time", "club");
             DranoNexBase.SystemButton(name, meta);
         });
     }
