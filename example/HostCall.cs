@@ -1,6 +1,7 @@
 // The host's stand-in for the game's missing pages: a call of a public static method by type and
-// name with plain arguments (or of a public method of the scene object named after the type). An IEnumerator result runs as a coroutine, an Action parameter prints
-// what it is given, any other result is printed.
+// name with plain arguments (or of a public method of the scene object named after the type). An
+// IEnumerator result runs as a coroutine, an Action parameter prints what it is given, any other
+// result is printed.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,12 +1,9 @@
 // The example host: starts the scene, runs the player loop, and feeds host events read from
 // standard input, one a line, until it ends (see README, "Running the example").
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
-using NbaLitJson;
 using UnityEngine;
 
 public static class Program
@@ -118,9 +115,6 @@ public static class Program
             break;
         case "wait":
             UnityHost.RunFor(float.Parse(words[1], CultureInfo.InvariantCulture));
-            break;
-        case "platform":
-            Application.platform = Enum.Parse<RuntimePlatform>(words[1]);
             break;
         case "show":
             typeof(GameCore.UIHandler).GetMethod("ShowPage").MakeGenericMethod(typeof(GameRoot).Assembly.GetType(words[1]))

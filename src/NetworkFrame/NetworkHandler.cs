@@ -42,7 +42,6 @@ namespace NetworkFrame
     {
         public const int HttpErrorCode = -1;
 
-        public uint msgId;
         public int code;
         public string msg;
         public object cache;
@@ -89,7 +88,6 @@ namespace NetworkFrame
             WWW www = new WWW(GameManifestFinal.Get("game-server", string.Empty) + "/gate", form);
             yield return www;
             NetMsg netMsg = new NetMsg();
-            netMsg.msgId = msgId;
             JsonData reply = null;
             if (!string.IsNullOrEmpty(www.error))
             {

@@ -13,15 +13,12 @@ namespace Servers
         public string Uid { get; private set; }
         public string Token { get; private set; }
         public bool Verified { get; private set; }
-        /// <summary>True when the login page issued it (a guest), false when added or seeded.</summary>
-        public bool Issued { get; private set; }
 
-        internal SdkAccount(string uid, string token, bool verified, bool issued)
+        internal SdkAccount(string uid, string token, bool verified)
         {
             Uid = uid;
             Token = token;
             Verified = verified;
-            Issued = issued;
         }
     }
 
@@ -35,13 +32,13 @@ namespace Servers
 
         public AccountServer()
         {
-            Add("700001", "sdk-token-700001", true, false);
+            Add("700001", "sdk-token-700001", true);
         }
 
-        public SdkAccount Add(string uid, string token, bool verified, bool issued)
+        public SdkAccount Add(string uid, string token, bool verified)
         {
             Accounts.RemoveAll(a => a.Uid == uid);
-            SdkAccount account = new SdkAccount(uid, token, verified, issued);
+            SdkAccount account = new SdkAccount(uid, token, verified);
             Accounts.Add(account);
             return account;
         }
@@ -104,7 +101,7 @@ namespace Servers
         private Reply LoginPage(Request request, string appKey)
         {
             string uid = (nextGuestUid++).ToString();
-            SdkAccount account = Add(uid, Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant(), false, true);
+            SdkAccount account = Add(uid, Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant(), false);
             string back = UrlScheme + "://token#access_token=" + account.Token + "&uid=" + account.Uid
                 + "&ingameurl=" + Uri.EscapeDataString(InGameUrl(appKey, account)) + "&type=guest";
             Reply reply = Reply.Text(back, 302);

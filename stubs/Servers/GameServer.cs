@@ -37,11 +37,6 @@ namespace Servers
             return copy;
         }
 
-        public IReadOnlyCollection<string> RedeemedCodes
-        {
-            get { return UsedCodes; }
-        }
-
         public IReadOnlyCollection<string> OrderIds
         {
             get { return Orders.Keys; }

@@ -78,7 +78,7 @@ namespace Servers
 
         public void AddAccount(string uid, string token, bool verified)
         {
-            lock (sync) { account.Add(uid, token, verified, false); }
+            lock (sync) { account.Add(uid, token, verified); }
         }
 
         // Seeded: 700001, verified.

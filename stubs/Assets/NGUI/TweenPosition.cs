@@ -37,11 +37,6 @@ public class TweenPosition : MonoBehaviour
         get { return new Point(from.x + (to.x - from.x) * mFactor, from.y + (to.y - from.y) * mFactor); }
     }
 
-    public bool isPlaying
-    {
-        get { return mPlaying; }
-    }
-
     public void Play(bool forward)
     {
         mForward = forward;
