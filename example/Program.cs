@@ -123,6 +123,9 @@ public static class Program
         case "call":
             HostCall.Run(rest);
             break;
+        case "queue":
+            solroria.game.hos.AndroidSDKManager.Enqueue(rest);
+            break;
         case "quit":
             return false;
         default:
