@@ -56,7 +56,7 @@ public static class HostCall
                 args.Add(parameter.DefaultValue);
             }
         }
-        object target = method.IsStatic ? null : GameObject.Find(typeName).GetComponent(type);
+        object target = method.IsStatic ? null : GameObject.Find(type.Name).GetComponent(type);
         object result = method.Invoke(target, args.ToArray());
         if (result is IEnumerator routine)
         {

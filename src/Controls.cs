@@ -13,11 +13,6 @@ public class Flower : View
         Instance = this;
     }
 
-    public override bool FullScreen
-    {
-        get { return false; }
-    }
-
     public void Show()
     {
         gameObject.SetActive(true);

@@ -15,11 +15,6 @@ namespace GameCore
 
         private Action<string> callback;
 
-        public override bool FullScreen
-        {
-            get { return false; }
-        }
-
         public void Show(DialogStyle style, string title, string content, Action<string> callback)
         {
             this.title.text = title;

@@ -24,24 +24,21 @@ namespace Solroria
 
     /// <summary>
     /// The bridge between the game (upstream) and the SDK side (downstream). Downstream calls go
-    /// to the class Gate registered in .NET under the target's name, else to the native gate.
+    /// to the class Gate registered in .NET under the target's name; a notify no class takes goes
+    /// to the native gate.
     /// The SDK side calls the game's [UpstreamCall] methods through CallUpstream.
     /// </summary>
     public static class NativeBridge
     {
         public const string AndroidGateClass = "solroria.game.hos.NativeGate";
 
-        private static bool inited;
         private static GateType native;
         private static Dictionary<string, Type> upstreamClasses = new Dictionary<string, Type>();
         private static Dictionary<string, Action<string>> upstreamReturns = new Dictionary<string, Action<string>>();
-        private static Dictionary<string, Action<string>> downstreamReturns = new Dictionary<string, Action<string>>();
-        private static int nextCallId;
 
         public static void Init(GateType self, GateType native)
         {
             NativeBridge.native = native;
-            inited = true;
             Log("Init: " + self + " -> " + native);
         }
 
@@ -58,9 +55,9 @@ namespace Solroria
 
         /// <summary>
         /// The SDK side's entry: calls className.method(callId[, arg]); the reply that method
-        /// passes to UpstreamCallReturn goes to onReturn, or to the native gate without one.
+        /// passes to UpstreamCallReturn goes to onReturn.
         /// </summary>
-        public static void CallUpstream(string className, string method, string callId, string arg, Action<string> onReturn = null)
+        public static void CallUpstream(string className, string method, string callId, string arg, Action<string> onReturn)
         {
             Type type;
             MethodInfo methodInfo = null;
@@ -73,10 +70,7 @@ namespace Solroria
                 Log("CallUpstream: no upstream call " + className + "." + method);
                 return;
             }
-            if (onReturn != null)
-            {
-                upstreamReturns[callId] = onReturn;
-            }
+            upstreamReturns[callId] = onReturn;
             object[] args = methodInfo.GetParameters().Length == 1 ? new object[] { callId } : new object[] { callId, arg };
             methodInfo.Invoke(null, args);
         }
@@ -88,89 +82,53 @@ namespace Solroria
             {
                 upstreamReturns.Remove(callId);
                 onReturn(result);
-                return;
             }
-            CallNative("upstreamCallReturn", callId, result);
         }
 
         public static void SendNotify(string target, string method, string arg = null)
         {
-            if (!inited)
-            {
-                return;
-            }
             if (!Gate.Notify(target, method, arg))
             {
-                CallNative("notify", target, method, arg);
+                CallNative(target, method, arg);
             }
         }
 
         public static void InvokeCall(string target, string method, string arg, Action<string> callback)
         {
-            if (!inited)
+            if (!Gate.Call(target, method, arg, callback))
             {
-                return;
-            }
-            if (Gate.Call(target, method, arg, callback))
-            {
-                return;
-            }
-            string callId = (++nextCallId).ToString();
-            if (callback != null)
-            {
-                downstreamReturns[callId] = callback;
-            }
-            CallNative("call", target, method, arg, callId);
-        }
-
-        /// <summary>
-        /// The native gate's reply to an InvokeCall.
-        /// </summary>
-        public static void DownstreamCallReturn(string callId, string result)
-        {
-            Action<string> callback;
-            if (downstreamReturns.TryGetValue(callId, out callback))
-            {
-                downstreamReturns.Remove(callId);
-                callback(result);
+                Log("no .NET class takes " + target + "." + method);
             }
         }
 
         public static string SyncCall(string target, string method)
         {
-            if (!inited)
-            {
-                return null;
-            }
             string result;
-            if (Gate.SyncCall(target, method, out result))
+            if (!Gate.SyncCall(target, method, out result))
             {
-                return result;
+                Log("no .NET class takes " + target + "." + method);
             }
-            return CallNative("syncCall", target, method) as string;
+            return result;
         }
 
-        private static object CallNative(string method, params object[] args)
+        /// <summary>
+        /// A notify that no .NET class takes goes to the native gate.
+        /// </summary>
+        private static void CallNative(string target, string method, string arg)
         {
             if (native != GateType.Android)
             {
-                Log("no native gate for " + method + "(" + string.Join(", ", args) + ")");
-                return null;
+                Log("no native gate for notify(" + target + ", " + method + ", " + arg + ")");
+                return;
             }
             try
             {
-                AndroidJavaClass gate = new AndroidJavaClass(AndroidGateClass);
-                if (method == "syncCall")
-                {
-                    return gate.CallStatic<string>(method, args);
-                }
-                gate.CallStatic(method, args);
+                new AndroidJavaClass(AndroidGateClass).CallStatic("notify", target, method, arg);
             }
             catch (AndroidJavaException e)
             {
-                Log("native gate " + method + " failed: " + e.Message);
+                Log("native gate notify failed: " + e.Message);
             }
-            return null;
         }
 
         private static void Log(string msg)

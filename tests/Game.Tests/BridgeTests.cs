@@ -1,17 +1,8 @@
-using System;
 using GameCore;
 using LitJson;
 using Solroria;
 using UnityEngine;
 using Xunit;
-
-public static class BridgeProbe
-{
-    public static void Echo(string arg, Action<string> reply)
-    {
-        reply(arg + "!");
-    }
-}
 
 public class BridgeTests
 {
@@ -63,7 +54,7 @@ public class BridgeTests
         Call("DialogBridge", "Localize", "pay_fail_msg");
         Assert.Equal("The payment failed.", Reply());
         Call("DialogBridge", "Localize", "no_such_key");
-        Assert.Equal(Localization.Get("no_such_key"), Reply());
+        Assert.Equal("no_such_key", Reply());
     }
 
     [Fact]
@@ -106,34 +97,5 @@ public class BridgeTests
         JsonData token = JsonMapper.ToObject(Reply());
         Assert.Equal("10002", (string)token["uid"]);
         Assert.Equal(page.serverToken.cookie, (string)token["cookie"]);
-    }
-
-    [Fact]
-    public void DownstreamCallsReachTheGateClassAreNoOpsBeforeInitAndAMissingMethodIsLogged()
-    {
-        Game.Start("flow=evnorio-editor");
-        Gate.RegisterBridgeClass(typeof(BridgeProbe));
-        NativeBridge.SendNotify("BridgeProbe", "Nope");
-        Assert.Null(NativeBridge.SyncCall("BridgeProbe", "Nope"));
-        Assert.False(Game.Logged("Nope"));
-        Game.Start("flow=dranonex-editor-native");
-        Gate.RegisterBridgeClass(typeof(BridgeProbe));
-        DownstreamCall call = new DownstreamCall("BridgeProbe", "Echo", "hi");
-        Game.Run(call);
-        Assert.Equal("hi!", call.result);
-        NativeBridge.SendNotify("BridgeProbe", "Nope");
-        Assert.True(Game.Logged("[Gate] BridgeProbe has no Nope"));
-    }
-
-    [Fact]
-    public void OnAndroidCallsNoDotNetClassTakesGoToTheNativeGateAndGetItsReplies()
-    {
-        Game.Start(RuntimePlatform.Android, "flow=dranonex-android-native");
-        DownstreamCall call = new DownstreamCall("Native", "Ask", "q");
-        Assert.True(Game.Recorded("NativeGate.call(Native, Ask, q, 1)"));
-        NativeBridge.DownstreamCallReturn("1", "a");
-        Assert.Equal("a", call.result);
-        NativeBridge.CallUpstream("DialogBridge", "Localize", "u", "pay_fail_msg");
-        Assert.True(Game.Recorded("NativeGate.upstreamCallReturn(u, The payment failed.)"));
     }
 }
