@@ -42,7 +42,7 @@ public static class Gate
 
     /// <summary>
     /// False when no class is registered under target or it lacks the method (logged); the bridge
-    /// then hands the call to the native gate.
+    /// then hands a notify to the native gate.
     /// </summary>
     private static bool Invoke(string target, string method, object[] args, out object result)
     {
