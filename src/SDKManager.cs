@@ -530,7 +530,6 @@ public static class SDKManager
 		case FlowType.DranoNexAndroidNative:
 		case FlowType.DranoNexEditorNative:
 		{
-			Call("LoginSDK");
 			DownstreamCall call = new DownstreamCall("SDKAdapter", "LoginSDK");
 			yield return call;
 			JsonData jd = JsonMapper.Instance.ToObject(call.result);

@@ -35,6 +35,7 @@ public class SdkAdapterTests
     public void LoginSDKKeepsTheSdkUserOrFails()
     {
         LoggedInPlayer("900201");
+        Assert.False(Game.Logged("StartEntrance Error"));
         Assert.Equal("900201", SDKManager.lastLoginedSdkUserInfo["uid"].ToString());
         Assert.Equal("token-900201", SDKManager.lastLoginedSdkUserInfo["token"].ToString());
 
