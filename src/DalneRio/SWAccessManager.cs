@@ -156,7 +156,7 @@ namespace DalneRio
                 appVersion = Application.version;
             }
 
-            string matchPattern = "^(?:http(?:s?)://)?(.*)(?:/)?$";
+            string matchPattern = "^(?:http(?:s?)://)?(.*?)(?:/)?$";
             Match match = Regex.Match(this.serverURL, matchPattern);
             string sURL = string.Empty;
             if (match.Success)
@@ -164,7 +164,6 @@ namespace DalneRio
                 sURL = match.Groups[1].Value;
             }
 
-            sURL = "account-api.example/v1";
             string entrance = string.Format(
                 "https://" + sURL + "/{0}/entrance?lang={1}&access_token={2}&u={3}&d={4}&o={5}&pf={6}&v={7}",
                     SWSDKData.Instance.swAppKey,
@@ -175,7 +174,6 @@ namespace DalneRio
                     Uri.EscapeDataString(deviceOperatingSystem),
                     Uri.EscapeDataString(platform),
                     Uri.EscapeDataString(appVersion));
-            entrance = Uri.EscapeUriString(entrance);
             SWSDKDebug.Log("SWAccessManager SendEntrance Target Url: " + entrance.Split('?')[0]);
             WWW www = new WWW(entrance);
             yield return www;
@@ -317,6 +315,13 @@ namespace DalneRio
                         loginFlowDone = true;
                         return;
                     }
+                }
+                else
+                {
+                    SWSDKDebug.LogError("SWAccessManager HandleEntranceJson Error: unknown result");
+                    SWSDKDebug.Log("SWAccessManager Invoke onLoginError");
+                    this.onLoginError.Invoke();
+                    loginFlowDone = true;
                 }
             }
             catch (Exception e)
@@ -542,10 +547,14 @@ namespace DalneRio
         }
         void DisplayChromeCustomTabs(string url)
         {
+#if UNITY_IOS
+            Application.OpenURL(url);
+#else
             SWSDKCore.currentActivity.Call("runOnUiThread", new AndroidJavaRunnable(delegate ()
             {
                 customTabsActivity.CallStatic("startActivityWithUrl", url, this.useChromeCustomTabs);
             }));
+#endif
         }
 
         void DismissChromeCustomTabs()

@@ -103,9 +103,9 @@ namespace DalneRio
 				//AppsFlyer.trackRichEvent
 				Dictionary<string,string> purchaseParam = new Dictionary<string,string>();
 				purchaseParam.Add("af_content_id", sku);
-		        // Revenue is formatted with two decimals in the current culture. For example,
-		        // 0.99f becomes "0.99", but in a comma-decimal locale it becomes "0,99".
-		        purchaseParam.Add("af_revenue", String.Format("{0:0.00}", val));
+		        // Revenue is formatted with two decimals and a decimal point in every locale, e.g. 0.99f
+		        // becomes "0.99".
+		        purchaseParam.Add("af_revenue", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.00}", val));
 		        purchaseParam.Add("af_currency", currency);
 		        // Quantity is always "1", so one event counts as one unit.
 		        purchaseParam.Add("af_quantity", "1");

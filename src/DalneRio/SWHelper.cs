@@ -118,13 +118,16 @@ namespace DalneRio
 		}
 		
 		public static string GetADID(){
-			// This zero id is returned on any failure or when there is no activity, never null.
+			// This zero id is returned on any failure, when there is no activity or when the user
+			// limits ad tracking, never null.
 			string id = "00000000-0000-0000-0000-000000000000";
 			try {
 				if(currentActivity != null) {
 					AndroidJavaClass ajc = new AndroidJavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient");
 					AndroidJavaObject advertisingIdInfo = ajc.CallStatic<AndroidJavaObject>("getAdvertisingIdInfo", currentActivity);
-					id = advertisingIdInfo.Call<string>("getId").ToString();
+					if(!advertisingIdInfo.Call<bool>("isLimitAdTrackingEnabled")) {
+						id = advertisingIdInfo.Call<string>("getId").ToString();
+					}
 				}
 			} catch(Exception ex) {
 				id = "00000000-0000-0000-0000-000000000000";

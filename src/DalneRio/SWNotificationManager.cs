@@ -121,8 +121,8 @@ namespace DalneRio
 				// An empty token is rejected before anything is persisted, so a later valid token
 				// still counts as a change.
 				if (!string.IsNullOrEmpty (token)) {
-					// Both values are saved before the request finishes. A failed server call is
-					// not retried until the token or the user changes.
+					// Both values are saved before the request finishes. A failed server call
+					// clears the saved token, so the next token received registers again.
 					PlayerPrefs.SetString (swNotificationDeviceToken, token);
 
 					PlayerPrefs.SetString (swNotificationRegisteredUserId, SWAccessManager.userInfo.userId);
@@ -149,8 +149,7 @@ namespace DalneRio
 		}
 
 		/// <summary>
-		/// One fire-and-forget GET. A failure is only logged, and the stored token and user are not
-		/// rolled back.
+		/// One fire-and-forget GET. A failure is logged, and the stored token is cleared.
 		/// </summary>
 		private IEnumerator RegisterNotificationTokenCoroutine(string token){
 			string appId = "000";
@@ -161,8 +160,6 @@ namespace DalneRio
 			appId = SWSDKData.Instance.swAndroidAppId;
 
 			// Each value is escaped on its own so that '&' or '=' in an id cannot split the query.
-			// The outer EscapeUriString then runs over the whole URL, already-escaped parts
-			// included.
 			url = string.Format ("{0}/android_device_token.php?appid={1}&gudid={2}&udid={3}&vid={4}&token={5}", notificationServerURL,
 				Uri.EscapeDataString(appId),
 				Uri.EscapeDataString(SWAccessManager.userInfo.userId),
@@ -170,13 +167,13 @@ namespace DalneRio
 				Uri.EscapeDataString(SWSDKCore.GetVID()),
 				Uri.EscapeDataString(token)			
 			);
-			url = Uri.EscapeUriString(url);
 			SWSDKDebug.Log ("SWNotificationManager RegisterNotificationToken Target Url: " + url);
 
 			WWW www = new WWW (url);
 			yield return www;
 			if (!string.IsNullOrEmpty (www.error)) {
 				SWSDKDebug.LogError ("SWNotificationManager RegisterNotificationToken Error: " + www.error);
+				PlayerPrefs.DeleteKey (swNotificationDeviceToken);
 				yield break;
 			} else {
 				SWSDKDebug.Log ("SWNotificationManager RegisterNotificationToken Response: " + www.text);
@@ -207,7 +204,6 @@ namespace DalneRio
 				Uri.EscapeDataString(SWSDKCore.GetUDID()),
 				Uri.EscapeDataString(SWSDKCore.GetVID())
 			);
-			url = Uri.EscapeUriString(url);
 			SWSDKDebug.Log ("SWNotificationManager ClearNotificationBadge Target Url: " + url);
 
 			WWW www = new WWW (url);

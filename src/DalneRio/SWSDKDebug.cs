@@ -47,12 +47,18 @@ namespace DalneRio
 				SWSDK.LogIapPurchase("DEBUG_SKU", 0f, "USD", "DEBUG_RECEIPT");
 				SWSDK.LogViPurchase("DEBUG_SKU", 0f, "USD", 1, "DEBUG_TAG");
 				SWSDK.LogFacebookId("DEBUG_FBID");
-				SWXSellManager.Instance.XSellRequest();
+				if(SWXSellManager.Instance != null)
+				{
+					SWXSellManager.Instance.XSellRequest();
+				}
 
-				SWNotificationManager.Instance.RequestNotification();
-				// The listener is added after the request. A token delivered before this line
-				// returns would not be logged.
-				SWNotificationManager.Instance.onReceiveNotificationToken.AddListener(DebugOnReceiveNotificationToken);
+				if(SWNotificationManager.Instance != null)
+				{
+					SWNotificationManager.Instance.RequestNotification();
+					// The listener is added after the request. A token delivered before this line
+					// returns would not be logged.
+					SWNotificationManager.Instance.onReceiveNotificationToken.AddListener(DebugOnReceiveNotificationToken);
+				}
 			}
 			else
 			{

@@ -92,7 +92,7 @@ namespace DalneRio
 			string appId = "000";
 			
 			#if UNITY_IOS
-			appId = SWSDKData.Instance.swAndroidAppId;
+			appId = SWSDKData.Instance.swIOSAppId;
 			#elif UNITY_ANDROID
 			appId = SWSDKData.Instance.swAndroidAppId;
 			#endif

@@ -79,12 +79,11 @@ namespace Servers
 
         private Reply Entrance(Request request, string appKey)
         {
-            // The client escapes each value and then the whole URL again, so values arrive escaped once more.
-            SdkAccount account = FindByToken(Uri.UnescapeDataString(request.Arg("access_token") ?? string.Empty));
+            SdkAccount account = FindByToken(request.Arg("access_token"));
             Dictionary<string, object> reply = new Dictionary<string, object>();
             if (account == null)
             {
-                string lang = Uri.UnescapeDataString(request.Arg("lang") ?? "en-us");
+                string lang = request.Arg("lang") ?? "en-us";
                 reply["result"] = "empty";
                 reply["action"] = "redirect";
                 reply["target"] = "https://" + Host + "/v1/" + appKey + "/login?lang=" + Uri.EscapeDataString(lang);

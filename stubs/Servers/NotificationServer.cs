@@ -1,6 +1,5 @@
 // Stand-in for the DalneRio SDK's notification server (notification.example), which is not here.
 // It records SWNotificationManager's device token registrations and badge resets and answers ok.
-using System;
 using System.Collections.Generic;
 
 namespace Servers
@@ -27,17 +26,7 @@ namespace Servers
             {
                 return Reply.Json(new Dictionary<string, object> { { "status", 0 }, { "error", "no such path" } }, 404);
             }
-            // The client escapes each value and then the whole URL again: undo the second escape.
-            Dictionary<string, string> values = new Dictionary<string, string>();
-            foreach (KeyValuePair<string, string> pair in request.Query)
-            {
-                values[pair.Key] = Uri.UnescapeDataString(pair.Value);
-            }
-            foreach (KeyValuePair<string, string> pair in request.Form)
-            {
-                values[pair.Key] = pair.Value;
-            }
-            record.Add(values);
+            record.Add(new Dictionary<string, string>(request.Query));
             return Reply.Json(new Dictionary<string, object> { { "status", 1 } });
         }
     }

@@ -47,6 +47,10 @@ public class SdkServicesTests
 
         LogIn("700102");
         Assert.Equal(SWUserInfo.UserType.Guest, SWAccessManager.userInfo.userType);
+        Game.Servers.AddAccount("700104", "tok/700104+=", false);
+        PlayerPrefs.SetString("6wAccessToken", "tok/700104+=");
+        SWAccessManager.Instance.StartEntrance();
+        Game.Until(() => SWAccessManager.userInfo.userId == "700104");
 
         PlayerPrefs.DeleteKey("6wAccessToken");
         SWAccessManager.Instance.StartEntrance();
@@ -58,7 +62,11 @@ public class SdkServicesTests
         Game.Unreachable();
         SWAccessManager.Instance.StartEntrance();
         Game.Until(() => seen.Count > 0);
-        Assert.Equal(new[] { "onLoginError" }, seen);
+        SWAccessManager.Instance.SendMessage("HandleEntranceJson", new JSONObject("{\"result\":\"banned\",\"action\":\"none\"}"));
+        Assert.Equal(new[] { "onLoginError", "onLoginError" }, seen);
+        typeof(SWAccessManager).GetField("serverURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SWAccessManager.Instance, "https://staging.account-api.example/v1/");
+        SWAccessManager.Instance.StartEntrance();
+        Assert.True(Game.Logged("Target Url: https://staging.account-api.example/v1/dalnerio-app-key/entrance"));
     }
 
     [Fact]
@@ -120,23 +128,30 @@ public class SdkServicesTests
         manager.RequestNotification();
         Assert.True(Game.Recorded("NotificationManager.RequestNotification(YOUR_GCM_PROJECT_NUMBER)"));
         int n = Game.Servers.DeviceTokens.Count;
-        foreach (string token in new[] { "push-1", "push-1", "" })
+        foreach (string token in new[] { "fcm:push-1", "fcm:push-1", "" })
         {
             manager.SendMessage("OnReceiveNotificationToken", token);
         }
         Assert.True(Game.Logged("empty token (ignored)"));
         Game.Until(() => Game.Servers.DeviceTokens.Count > n);
         UnityHost.RunFor(0.5f);
-        Assert.Equal("appid=com.dalnerio.game gudid=700001 udid=9f3c2a7b1d4e5f60 vid=38400000-8cf0-11bd-b23e-10b96e40000d token=push-1",
+        Assert.Equal("appid=com.dalnerio.game gudid=700001 udid=9f3c2a7b1d4e5f60 vid=38400000-8cf0-11bd-b23e-10b96e40000d token=fcm:push-1",
             string.Join(" ", Assert.Single(Game.Servers.DeviceTokens.Skip(n)).Select(p => p.Key + "=" + p.Value)));
-        Assert.True(Game.Recorded("Adjust.setDeviceToken(push-1)"));
-        Assert.True(Game.Recorded("AppsFlyer.updateServerUninstallToken(push-1)"));
-        Assert.True(Game.Recorded("HelpshiftSdk.registerDeviceToken(push-1)"));
+        Assert.True(Game.Recorded("Adjust.setDeviceToken(fcm:push-1)"));
+        Assert.True(Game.Recorded("AppsFlyer.updateServerUninstallToken(fcm:push-1)"));
+        Assert.True(Game.Recorded("HelpshiftSdk.registerDeviceToken(fcm:push-1)"));
 
         int b = Game.Servers.BadgeResets.Count;
         manager.ClearNotificationBadge();
         Game.Until(() => Game.Servers.BadgeResets.Count > b);
         Assert.Equal("com.dalnerio.game", Game.Servers.BadgeResets[b]["appid"]);
+
+        Game.Unreachable();
+        manager.SendMessage("OnReceiveNotificationToken", "push-2");
+        Game.Until(() => Game.Logged("RegisterNotificationToken Error"));
+        Environment.SetEnvironmentVariable("UNITY_HOSTS", "*.example=127.0.0.1:" + Game.Servers.Port);
+        manager.SendMessage("OnReceiveNotificationToken", "push-2");
+        Game.Until(() => Game.Servers.DeviceTokens.Any(t => t["token"] == "push-2"));
     }
 
     [Fact]

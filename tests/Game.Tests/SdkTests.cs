@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using android.provider;
 using android.telephony;
@@ -80,6 +81,11 @@ public class SdkTests
         {
             Assert.Contains(call, CallRecord.Entries);
         }
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        SWAppsFlyerWrapper.LogIapPurchase("sku2", 0.99f, "EUR");
+        CultureInfo.CurrentCulture = culture;
+        Assert.True(Game.Recorded("AppsFlyer.trackRichEvent(af_purchase, {af_content_id=sku2, af_revenue=0.99,"));
     }
 
     [Fact]
@@ -111,6 +117,8 @@ public class SdkTests
     {
         Game.Start("flow=normal");
         Assert.Equal(Adid, SWSDKCore.GetGUDID());
+        AdvertisingIdClient.limitAdTracking = true;
+        Assert.Equal("9f3c2a7b1d4e5f60", SWSDKCore.GetGUDID());
         AdvertisingIdClient.available = false;
         Assert.Equal("9f3c2a7b1d4e5f60", SWSDKCore.GetGUDID());
         Settings.Secure.androidId = "9774d56d682e549c";
