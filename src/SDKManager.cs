@@ -1208,9 +1208,9 @@ public static class SDKManager
 			case FlowType.DranoNexEditor:
 			{
 				JsonData jd = new JsonData();
-				// Requires an earlier successful SDK login, since lastLoginedSdkUserInfo is read
-				// here with no null check.
-				jd["6w_account_id"] = lastLoginedSdkUserInfo["uid"].ToString();
+				// Empty when no SDK login has succeeded since the last one that failed or was
+				// cancelled.
+				jd["6w_account_id"] = lastLoginedSdkUserInfo.TryGet("uid", string.Empty);
 				jd["server_id"] = GameCore.GameInfo.SID.ToString();
 				jd["user_id"] = GameCore.GameInfo.UID.ToString();
 				jd["user_name"] = GameCore.GameInfo.UserInfo.Name.ToString();

@@ -108,6 +108,11 @@ public class DranoNexTests
         Assert.True(Game.Recorded("HelpshiftSdk.showConversation()"));
         SDKManager.OnSystemButton(SystemButton.AccountSettings);
         Assert.True(Game.Recorded("CustomTabsActivity.startActivityWithUrl(https://account-api.example/v1/dalnerio-app-key/ingame?uid=900104"));
+
+        Game.Start("flow=dranonex-editor");
+        Game.AccountLogin("alice");
+        SDKManager.OnSystemButton(SystemButton.FAQ);
+        Assert.True(Game.Recorded("HelpshiftSdk.showFAQs()"));
     }
 
     [Fact]
