@@ -1,7 +1,7 @@
 // Stand-in for Google Play services' AdvertisingIdClient on the Android device (the device is not
-// rebuilt): the advertising id and the user's limit ad tracking setting, which a host or a test may change. When available is false,
-// getAdvertisingIdInfo throws, as it does without Google Play services. Each call is recorded
-// with CallRecord.
+// rebuilt): the advertising id and the user's limit ad tracking setting, which a host or a test
+// may change. When available is false, getAdvertisingIdInfo throws, as it does without Google Play
+// services. Each call is recorded with CallRecord.
 using System;
 using UnityEngine;
 
