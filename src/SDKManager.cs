@@ -106,8 +106,8 @@ public static class SDKManager
 			// so that flow is never selected here.
 			if (_flow == FlowType.Unkown)
 			{
-				string text = GameManifestFinal.Get("flow", "normal");
-				switch (text)
+				string flowName = GameManifestFinal.Get("flow", "normal");
+				switch (flowName)
 				{
 				case "normal":
 					_flow = FlowType.Normal;
@@ -155,7 +155,7 @@ public static class SDKManager
 					_flow = FlowType.DranoNexEditorNative;
 					break;
 				default:
-					throw new Exception("unkown flow: " + text);
+					throw new Exception("unkown flow: " + flowName);
 				}
 			}
 			return _flow;
@@ -434,15 +434,14 @@ public static class SDKManager
 	/// </summary>
 	private static T NotifyNativeSDKManager<T>(string method, string arg = null)
 	{
-		object obj = null;
 		// The single-argument overload is chosen only when an argument exists, so a null arg sends
 		// an empty argument list and not one null element.
-		obj = ((arg != null) ? NotifyNativeSDKManager(method, arg) : NotifyNativeSDKManager(method));
-		if (obj == null)
+		object result = arg != null ? NotifyNativeSDKManager(method, arg) : NotifyNativeSDKManager(method);
+		if (result == null)
 		{
 			return default(T);
 		}
-		return (T)obj;
+		return (T)result;
 	}
 
 	private static void CallAndroidSDKManager(string method, params object[] args)
@@ -596,8 +595,8 @@ public static class SDKManager
 	/// </summary>
 	public static int Round(float num)
 	{
-		float num2 = num % 1f;
-		if (num2 >= 0.5f)
+		float fraction = num % 1f;
+		if (fraction >= 0.5f)
 		{
 			return (int)Math.Ceiling(num);
 		}
@@ -1142,13 +1141,13 @@ public static class SDKManager
 		case FlowType.DranoNexIOSNative:
 		case FlowType.DranoNexEditorNative:
 		{
-			string text = Solroria.NativeBridge.SyncCall("SDKAdapter", "HasCachedAccount");
+			string reply = Solroria.NativeBridge.SyncCall("SDKAdapter", "HasCachedAccount");
 			// An empty or null reply from the bridge counts as no cached account.
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(reply))
 			{
 				return false;
 			}
-			return bool.Parse(text);
+			return bool.Parse(reply);
 		}
 		default:
 			return NotifyNativeSDKManager<bool>("hasCachedAccount");
@@ -1218,7 +1217,7 @@ public static class SDKManager
 				jd["user_vip_level"] = GameCore.GameInfo.UserInfo.Vip.ToString();
 				jd["user_creation_date"] = GameCore.GameInfo.UserInfo.time.ToString();
 				jd["user_spent"] = GameCore.GameInfo.UserInfo.RMB_float.ToString();
-				jd["user_guild_name"] = ((GameCore.GameInfo.UserInfo.club != null) ? GameCore.GameInfo.UserInfo.club.name : string.Empty);
+				jd["user_guild_name"] = GameCore.GameInfo.UserInfo.club != null ? GameCore.GameInfo.UserInfo.club.name : string.Empty;
 				NotifyNativeSDKManager("setHelpshiftMetadata", jd.ToJson());
 				break;
 			}
