@@ -336,16 +336,16 @@ namespace DalneRio
         void OnHandleWebview(string webviewResponse)
         {
             SWSDKDebug.Log("SWAccessManager OnHandleWebview response: " + webviewResponse);
-            int questionMarkIndex = webviewResponse.IndexOf('#');
+            int hashIndex = webviewResponse.IndexOf('#');
             int responseMethodIndex = webviewResponse.IndexOf("://") + 3;
             string responseMethod = null;
-            if (questionMarkIndex >= 0)
+            if (hashIndex >= 0)
             {
                 if (responseMethodIndex >= 3)
                 {
-                    responseMethod = webviewResponse.Substring(responseMethodIndex, questionMarkIndex - responseMethodIndex);
+                    responseMethod = webviewResponse.Substring(responseMethodIndex, hashIndex - responseMethodIndex);
                 }
-                webviewResponse = webviewResponse.Substring(questionMarkIndex + 1);
+                webviewResponse = webviewResponse.Substring(hashIndex + 1);
             }
             else if (responseMethodIndex >= 3)
             {

@@ -169,11 +169,11 @@ namespace DalneRio
 		public static string GetLocalDeviceId(){
 			string localDeviceId = PlayerPrefs.GetString (swLocalDeviceId);
 			if (string.IsNullOrEmpty (localDeviceId)) {
-				string c = DateTime.Now.ToString ("yyyyMMddHHmmssffff");
-				string d = Network.player.ipAddress;
-				d = d.Replace (".", string.Empty); //Remove the "." in IP address
+				string time = DateTime.Now.ToString ("yyyyMMddHHmmssffff");
+				string ip = Network.player.ipAddress;
+				ip = ip.Replace (".", string.Empty); //Remove the "." in IP address
 
-				localDeviceId = "ip" + d + "t" + c;
+				localDeviceId = "ip" + ip + "t" + time;
 
 				PlayerPrefs.SetString (swLocalDeviceId, localDeviceId);
 			}

@@ -60,7 +60,7 @@ namespace DalneRio
             {                        
                 var getInstanceMethod = helpshiftType.GetMethod("getInstance");
                 var thisHelpShift = getInstanceMethod.Invoke( null, null);
-                var gameServerAccountIDMethod = helpshiftType.GetMethod("updateMetaData");
+                var updateMetaDataMethod = helpshiftType.GetMethod("updateMetaData");
                 var metadisc = new Dictionary<string, object>();
                 // The stored account id is always sent, even when metaData is null; GetString
                 // yields an empty string when the key is absent.
@@ -80,7 +80,7 @@ namespace DalneRio
                 object[] parametersArray = new object[] { metadisc };
                 // Metadata is pushed before the FAQs open so the session carries the current
                 // player details.
-                gameServerAccountIDMethod.Invoke(thisHelpShift, parametersArray);
+                updateMetaDataMethod.Invoke(thisHelpShift, parametersArray);
                 var allMethods = helpshiftType.GetMethods();
                 var showFAQsMethod = allMethods.FirstOrDefault(method => method.Name == "showFAQs" && method.GetParameters().Count() == 0);
                 showFAQsMethod.Invoke(thisHelpShift, null);                
@@ -93,7 +93,7 @@ namespace DalneRio
             {
                 var getInstanceMethod = helpshiftType.GetMethod("getInstance");
                 var thisHelpShift = getInstanceMethod.Invoke( null, null);
-                var gameServerAccountIDMethod = helpshiftType.GetMethod("updateMetaData");
+                var updateMetaDataMethod = helpshiftType.GetMethod("updateMetaData");
                 var metadisc = new Dictionary<string, object>();
                 // Same metadata as ShowFAQs; keep the two key lists identical when either changes.
                 metadisc["6w_account_id"] = PlayerPrefs.GetString("6wUserId");
@@ -110,7 +110,7 @@ namespace DalneRio
                 }
                 object[] parametersArray = new object[] { metadisc };
                 // Must run before showConversation so the conversation is tagged with this player.
-                gameServerAccountIDMethod.Invoke(thisHelpShift,parametersArray );
+                updateMetaDataMethod.Invoke(thisHelpShift,parametersArray );
 
                 var allMethods = helpshiftType.GetMethods();
                 var showConversationMethod = allMethods.FirstOrDefault(method => method.Name == "showConversation" && method.GetParameters().Count() == 0);
@@ -138,10 +138,9 @@ namespace DalneRio
             {
                 var getInstanceMethod = helpshiftType.GetMethod("getInstance");
                 var thisHelpShift = getInstanceMethod.Invoke( null, null);
-                // The variable name is reused, but this resolves registerDeviceToken.
-                var setSDKLanguageMethod = helpshiftType.GetMethod("registerDeviceToken");
+                var registerDeviceTokenMethod = helpshiftType.GetMethod("registerDeviceToken");
                 object[] parametersArray = new object[] { token};
-                setSDKLanguageMethod.Invoke(thisHelpShift, parametersArray);
+                registerDeviceTokenMethod.Invoke(thisHelpShift, parametersArray);
             }
         }
 
