@@ -236,7 +236,7 @@ public sealed class SWSDK : MonoBehaviour {
 	/// (-1) reports 0.
 	/// </summary>
 	public static void LogLevel (int level, string levelType){
-		int duration = (int) SWSDKCore.GetLevelDuration (levelType);
+		int duration = SWSDKCore.GetLevelDuration (levelType);
 		if (duration < 0) {
 			duration = 0;
 		} else {

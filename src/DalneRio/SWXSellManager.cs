@@ -56,7 +56,7 @@ namespace DalneRio
 					SWSDKDebug.Log("SWXSellManager TrackSession currentTimeStamp: " + currentTimeStamp + ", lastXSellTime: " + lastXSellTime);
 					double timeDifference = currentTimeStamp - lastXSellTime;
 					
-					if(timeDifference > 10800f)
+					if(timeDifference > SWSDKCore.xsellCooldown)
 					{
 						PlayerPrefs.SetString(swXSellTimeStamp, currentTimeStamp + string.Empty);
 						

@@ -91,12 +91,12 @@ public class JSONObject
         int i = keys.IndexOf(name);
         if (i >= 0)
         {
-            list[i] = new JSONObject((float)val);
+            list[i] = new JSONObject(val);
         }
         else
         {
             keys.Add(name);
-            list.Add(new JSONObject((float)val));
+            list.Add(new JSONObject(val));
         }
     }
 
