@@ -25,12 +25,12 @@ public static class Gate
 
     public static bool Notify(string target, string method, string arg)
     {
-        return Invoke(target, method, new object[] { arg }, out object result);
+        return Invoke(target, method, new object[] { arg }, out _);
     }
 
     public static bool Call(string target, string method, string arg, Action<string> reply)
     {
-        return Invoke(target, method, new object[] { arg, reply ?? delegate(string r) { } }, out object result);
+        return Invoke(target, method, new object[] { arg, reply ?? delegate(string r) { } }, out _);
     }
 
     public static bool SyncCall(string target, string method, out string result)
